@@ -56,6 +56,6 @@ public class Argument
 
     public enum ArgumentType
     {
-        Operator, Variable, Object, Integer
+        Operator, Variable, Object, Integer, BoolOperator, PossibleLogic
     }
 }

@@ -8,7 +8,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using static GameHandler.User;
 
 public class Controlboard : MonoBehaviour
 {
@@ -258,6 +257,8 @@ public class Controlboard : MonoBehaviour
             switch (argument.argumentType)
             {
                 case Argument.ArgumentType.Operator:
+                case Argument.ArgumentType.BoolOperator:
+                case Argument.ArgumentType.PossibleLogic:
                     parent = operatorArgumentsContent;
                     break;
                 case Argument.ArgumentType.Object:

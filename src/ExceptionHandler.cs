@@ -80,7 +80,7 @@ public class ExceptionHandler : MonoBehaviour
         StartCoroutine(SetToEnd());
     }
 
-    public void RuntimeError(string text, Worker worker, ExceptionObject.ExceptionType type)
+    public void RuntimeError(string text, Worker worker, ExceptionObject.ExceptionType type = ExceptionObject.ExceptionType.RuntimeError)
     {
         worker.runTimeError = true;
 

@@ -328,7 +328,7 @@ public class Worker : MonoBehaviour, IDisposable
         NextIteration();
     }
 
-    public void RemovePickedUpItem(bool isThrowing, Action onFinished = null)
+    public void RemovePickedUpItem(bool isThrowing = false, Action onFinished = null)
     {
         // Assumes an item is held. When throwing, onFinished runs only after the 0.4 s throw
         // animation.

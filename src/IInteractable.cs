@@ -1,0 +1,6 @@
+using System;
+
+public interface IInteractable
+{
+    void Interact(Action onFinished);
+}
