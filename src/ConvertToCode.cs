@@ -59,7 +59,7 @@ public static class ConvertToCode
             {
                 foreach (var index in control.parameterIndex)
                 {
-                    if (index == parameters.Count - 1)
+                    if (index >= parameters.Count)
                     {
                         parameters.Add(control.arguments[argIndex].CodeName);
                     }
