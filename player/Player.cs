@@ -288,6 +288,11 @@ public class Player
         {
             screen.Append(" position=").Append(t.position).Append(" rotation=").Append(t.eulerAngles);
         }
+        else if (t.localRotation.eulerAngles != Vector3.zero)
+        {
+            screen.Append(" rotation=").Append(t.localRotation.eulerAngles);
+        }
+        if (t.localScale != Vector3.one) screen.Append(" scale=").Append(t.localScale);
         screen.AppendLine();
         foreach (Transform child in t.children()) Describe(child, depth + 1, screen);
     }

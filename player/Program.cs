@@ -15,7 +15,7 @@ public static class Program
             {
                 Console.Write(player.Run(line));
             }
-            catch (ArgumentException e)
+            catch (Exception e)
             {
                 Console.WriteLine(e.Message);
             }

@@ -20,6 +20,7 @@ namespace TMPro
 
     public class TMP_Dropdown : Selectable
     {
+        [System.Serializable]
         public class OptionData
         {
             public string text;

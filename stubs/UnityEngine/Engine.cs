@@ -273,7 +273,6 @@ namespace UnityEngine
             Time.timeScale = 1;
             Time.frameCount = 0;
             Input.Reset();
-            PlayerPrefs.DeleteAll();
         }
     }
 
