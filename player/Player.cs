@@ -80,8 +80,15 @@ public class Player
                 Send<IBeginDragHandler>(dragged, h => h.OnBeginDrag(EventData()));
                 break;
             case "over":
-                PointAt(Target(argument));
-                Send<IDragHandler>(dragged, h => h.OnDrag(EventData()));
+                // The pointer stays on the target for the command's frames, even if it moves.
+                GameObject over = Target(argument);
+                PointAt(over);
+                for (int i = 0; i < FramesPerCommand && over != null; i++)
+                {
+                    Input.mousePosition = over.transform.position;
+                    Send<IDragHandler>(dragged, h => h.OnDrag(EventData()));
+                    Frames(1);
+                }
                 break;
             case "drop":
                 PointerUp(false);

@@ -1,6 +1,6 @@
 using System;
 
-public interface IInteractable
+public interface IInteractable : IDisposable
 {
     void Interact(Action onFinished);
 }
