@@ -66,59 +66,81 @@ public class Player
             case "show":
                 return Show(argument == null ? null : Target(argument));
             case "click":
-                PointAt(Target(argument));
-                PointerDown();
-                PointerUp(true);
+                GameObject clicked = Target(argument);
+                Act(() =>
+                {
+                    PointAt(clicked);
+                    PointerDown();
+                    PointerUp(true);
+                });
                 break;
             case "hover":
-                PointAt(Target(argument));
+                GameObject hover = Target(argument);
+                Act(() => PointAt(hover));
                 break;
             case "drag":
-                PointAt(Target(argument));
-                PointerDown();
-                dragged = Handler<IDragHandler>(hovered.FirstOrDefault());
-                Send<IBeginDragHandler>(dragged, h => h.OnBeginDrag(EventData()));
+                GameObject drag = Target(argument);
+                Act(() =>
+                {
+                    PointAt(drag);
+                    PointerDown();
+                    dragged = Handler<IDragHandler>(hovered.FirstOrDefault());
+                    Send<IBeginDragHandler>(dragged, h => h.OnBeginDrag(EventData()));
+                });
                 break;
             case "over":
                 // The pointer stays on the target for the command's frames, even if it moves.
                 GameObject over = Target(argument);
-                PointAt(over);
-                for (int i = 0; i < FramesPerCommand && over != null; i++)
+                for (int i = 0; i < FramesPerCommand && !Quit; i++)
                 {
-                    Input.mousePosition = over.transform.position;
-                    Send<IDragHandler>(dragged, h => h.OnDrag(EventData()));
-                    Frames(1);
+                    Engine.Frame(FrameTime, () =>
+                    {
+                        if (i == 0) PointAt(over);
+                        if (over != null) Input.mousePosition = over.transform.position;
+                        Send<IDragHandler>(dragged, h => h.OnDrag(EventData()));
+                    });
                 }
-                break;
+                return "";
             case "drop":
-                PointerUp(false);
-                Send<IEndDragHandler>(dragged, h => h.OnEndDrag(EventData()));
-                dragged = null;
+                Act(() =>
+                {
+                    PointerUp(false);
+                    Send<IEndDragHandler>(dragged, h => h.OnEndDrag(EventData()));
+                    dragged = null;
+                });
                 break;
             case "key":
                 KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), argument);
                 Input.SetKey(key, true);
                 Wait(words.Count > 2 ? float.Parse(words[2], CultureInfo.InvariantCulture) : FrameTime);
                 Input.SetKey(key, false);
+                Frames(FramesPerCommand);
                 break;
             case "scroll":
                 Input.SetScroll(float.Parse(argument, CultureInfo.InvariantCulture));
                 Frames(1);
                 break;
             case "set":
-                SetValue(Target(argument), words[2]);
+                GameObject control = Target(argument);
+                Act(() => SetValue(control, words[2]));
                 break;
             case "wait":
                 Wait(float.Parse(argument, CultureInfo.InvariantCulture));
-                return "";
+                break;
             case "quit":
                 Quit = true;
-                return "";
+                break;
             default:
                 return "Unknown command: " + command;
         }
-        Frames(FramesPerCommand);
         return "";
+    }
+
+    // The user's input reaches the scripts during the next frame, as Unity's EventSystem sends it.
+    void Act(Action input)
+    {
+        Engine.Frame(FrameTime, input);
+        Frames(FramesPerCommand - 1);
     }
 
     #region Targets

@@ -69,7 +69,7 @@ public class ArgumentControlWithBracketDraggable : ArgumentControlDraggable
     {
         base.OnEndDrag(data);
         StartCoroutine(EndDrag());
-        bracket.transform.GetChild(0).GetComponent<BracketControlDraggable>().CheckForException();
+        bracket.GetComponentInChildren<BracketControlDraggable>().CheckForException();
         CheckForException();
         foreach (var control in Controlboard._instance.activeControlsContent.GetComponentsInChildren<ActiveControlDraggable>())
         {

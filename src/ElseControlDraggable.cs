@@ -30,7 +30,7 @@ public class ElseControlDraggable : ArgumentControlWithBracketDraggable
             return;
         }
 
-        if (!wrapper.parent.GetChild(wrapper.transform.GetSiblingIndex() - 1).GetChild(0).GetComponent<BracketControlDraggable>())
+        if (!wrapper.parent.GetChild(wrapper.transform.GetSiblingIndex() - 1).GetComponentInChildren<BracketControlDraggable>())
         {
             CreateException("Must have an 'End' control before 'Else' control.");
             return;
@@ -40,7 +40,7 @@ public class ElseControlDraggable : ArgumentControlWithBracketDraggable
             ExceptionHandler._instance.RemoveException(ref exception);
 
 
-        var bracketControl = wrapper.parent.GetChild(wrapper.transform.GetSiblingIndex() - 1).GetChild(0).GetComponent<BracketControlDraggable>();
+        var bracketControl = wrapper.parent.GetChild(wrapper.transform.GetSiblingIndex() - 1).GetComponentInChildren<BracketControlDraggable>();
         var bracketControlParent = bracketControl.parent;
 
     }

@@ -190,8 +190,9 @@ namespace UnityEngine
             }
         }
 
-        // One frame of the player loop, with dt seconds of unscaled time.
-        public static void Frame(float dt)
+        // One frame of the player loop, with dt seconds of unscaled time; the host's input, if
+        // any, is handled before the scripts' Update, as Unity's EventSystem does.
+        public static void Frame(float dt, Action input = null)
         {
             Time.frameCount++;
             Time.unscaledDeltaTime = dt;
@@ -206,6 +207,14 @@ namespace UnityEngine
                     b.started = true;
                     if (b.isActiveAndEnabled) Call(b, "Start");
                 }
+            }
+            try
+            {
+                input?.Invoke();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
             }
             foreach (Behaviour b in ActiveBehaviours().Where(b => b.started)) if (b.isActiveAndEnabled) Call(b, "Update");
 
