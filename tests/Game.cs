@@ -64,7 +64,7 @@ static class Game
         }
     }
 
-    // Appends blocks such as "Action Crate"; the blocks after an If or Else go before its End,
+    // Appends blocks such as "Action Crate" or "MPI_Send Rank_+_1"; the blocks after an If or Else go before its End,
     // until an "End" of their own.
     public static void Program(this Player player, params string[] blocks)
     {
@@ -79,7 +79,7 @@ static class Game
             }
             int line = ends.Count > 0 ? ends.Peek().GetSiblingIndex() : Content.childCount;
             player.Place(words[0], ends.Count > 0 ? Id(ends.Peek()) : "ActiveControlsScrollPanel");
-            player.Argue(line, words.Skip(1).ToArray());
+            player.Argue(line, words.Skip(1).Select(w => w.Replace('_', ' ')).ToArray());
             if (words[0] == "If" || words[0] == "Else") ends.Push(Content.GetChild(line + 1));
         }
     }

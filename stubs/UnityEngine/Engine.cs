@@ -32,10 +32,10 @@ namespace UnityEngine
         static void AddTree(Transform t, List<GameObject> all)
         {
             all.Add(t.gameObject);
-            foreach (Transform child in t.children.ToList()) AddTree(child, all);
+            foreach (Transform child in t.children) AddTree(child, all);
         }
 
-        static IEnumerable<Behaviour> ActiveBehaviours()
+        static List<Behaviour> ActiveBehaviours()
         {
             return SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Behaviour>().ToList()).ToList();
         }
@@ -199,14 +199,16 @@ namespace UnityEngine
             Time.deltaTime = dt * Time.timeScale;
             Time.time += Time.deltaTime;
 
+            List<Behaviour> active = ActiveBehaviours();
             List<Behaviour> starting;
-            while ((starting = ActiveBehaviours().Where(b => b.awoken && !b.started && b.isActiveAndEnabled).ToList()).Count > 0)
+            while ((starting = active.Where(b => b.awoken && !b.started && b.isActiveAndEnabled).ToList()).Count > 0)
             {
                 foreach (Behaviour b in starting)
                 {
                     b.started = true;
                     if (b.isActiveAndEnabled) Call(b, "Start");
                 }
+                active = ActiveBehaviours();
             }
             try
             {
@@ -216,19 +218,19 @@ namespace UnityEngine
             {
                 Debug.LogException(e);
             }
-            foreach (Behaviour b in ActiveBehaviours().Where(b => b.started)) if (b.isActiveAndEnabled) Call(b, "Update");
+            foreach (Behaviour b in active) if (b.started && b.isActiveAndEnabled) Call(b, "Update");
 
             DG.Tweening.DOTween.Update(Time.deltaTime);
 
-            List<Coroutine> running = ActiveBehaviours().OfType<MonoBehaviour>().SelectMany(m => m.coroutines.ToList()).ToList();
+            List<Coroutine> running = active.OfType<MonoBehaviour>().Where(m => m.gameObject.activeInHierarchy).SelectMany(m => m.coroutines.ToList()).ToList();
             foreach (Coroutine c in running)
             {
                 if (c.done || c.waitingFor != null && !c.waitingFor.done) continue;
                 if (Time.frameCount >= c.resumeFrame && Time.time >= c.resumeTime) Step(c);
             }
 
-            foreach (Behaviour b in ActiveBehaviours().Where(b => b.started)) if (b.isActiveAndEnabled) Call(b, "LateUpdate");
-            foreach (UI.VerticalLayoutGroup layout in Object.FindObjectsOfType<UI.VerticalLayoutGroup>()) layout.Layout();
+            foreach (Behaviour b in active) if (b.started && b.isActiveAndEnabled) Call(b, "LateUpdate");
+            foreach (UI.VerticalLayoutGroup layout in active.OfType<UI.VerticalLayoutGroup>()) if (layout) layout.Layout();
 
             foreach (var entry in destroyQueue.Where(e => e.time <= Time.time).ToList())
             {
@@ -363,7 +365,7 @@ namespace UnityEngine
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsNotSerialized || f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField)))) continue;
+                    if (f.Attributes.HasFlag(FieldAttributes.NotSerialized) || f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField)))) continue;
                     if (Serializable(f.FieldType)) yield return f;
                 }
             }
