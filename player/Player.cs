@@ -110,9 +110,13 @@ public class Player
                 });
                 break;
             case "key":
+                // With a TARGET after the seconds, the pointer moves onto it halfway through.
                 KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), argument);
+                float seconds = words.Count > 2 ? float.Parse(words[2], CultureInfo.InvariantCulture) : FrameTime;
                 Input.SetKey(key, true);
-                Wait(words.Count > 2 ? float.Parse(words[2], CultureInfo.InvariantCulture) : FrameTime);
+                Wait(seconds / 2);
+                if (words.Count > 3) PointAt(Target(words[3]));
+                Wait(seconds / 2);
                 Input.SetKey(key, false);
                 Frames(FramesPerCommand);
                 break;

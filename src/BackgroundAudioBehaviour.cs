@@ -53,6 +53,7 @@ public class BackgroundAudioBehaviour : MonoBehaviour
         {
             StopCoroutine(loop);
         }
+        songIndex = index;
         
         // Non-zero indices wrap into 1..3: index 1 becomes 2, index 2 becomes 3, and index 3
         // becomes 1.
@@ -70,7 +71,7 @@ public class BackgroundAudioBehaviour : MonoBehaviour
     {
         yield return new WaitForSeconds(songLength);
 
-        // After the wait, playback restarts by calling PlaySong with songIndex.
+        // After the wait, the same song restarts: songIndex keeps the index PlaySong was given.
         PlaySong(songIndex);
     }
 }

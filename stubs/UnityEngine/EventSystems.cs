@@ -30,7 +30,15 @@ namespace UnityEngine.EventSystems
 
         public static EventSystem current => Object.FindObjectsOfType<EventSystem>().Length > 0 ? Object.FindObjectsOfType<EventSystem>()[0] : null;
 
-        public bool IsPointerOverGameObject() => hovered;
+        // True while the pointer is over a UI element.
+        public bool IsPointerOverGameObject()
+        {
+            for (Transform t = hovered ? hovered.transform : null; t != null; t = t.parent)
+            {
+                if (t.GetComponent<UI.Graphic>()) return true;
+            }
+            return false;
+        }
     }
 
     public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Drag, BeginDrag, EndDrag }
