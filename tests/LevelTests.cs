@@ -43,17 +43,6 @@ public class LevelTests
     }
 
     [Fact]
-    public void NextLevelLoadsTheFollowingLevel()
-    {
-        Player player = Game.Level(1);
-        player.Program("Action Crate", "Action Platform", "Action Button");
-        player.Play(12);
-        player.Run("click NextLevelButton");
-        player.Wait(2);
-        Assert.Equal(2, SceneManager.GetActiveScene().buildIndex);
-    }
-
-    [Fact]
     public void StarsFollowTheThresholdsAndOnlyABetterTimeBecomesTheHighScore()
     {
         Player player = Game.Level(1);
@@ -82,6 +71,9 @@ public class LevelTests
         player.Program("MPI_Finalize");
         player.Play(12);
         Assert.True(Game.Shown("LevelCompleted"));
+        player.Run("click NextLevelButton");
+        player.Wait(2);
+        Assert.Equal(4, SceneManager.GetActiveScene().buildIndex);
     }
 
     [Fact]
@@ -99,6 +91,20 @@ public class LevelTests
         player.Run("click CloseButton");
         player.Wait(0.5f);
         Assert.False(Game.Shown("MPICode"));
+    }
+
+    [Theory]
+    [InlineData("MPI_Bcast", "MPI_Bcast(pickedUpObject, 1, MPI_INT, 0, MPI_COMM_WORLD);")]
+    [InlineData("MPI_Recv", "MPI_Recv(pickedUpObject, 1, MPI_INT, 0, 0, MPI_COMM_WORLD, MPI_STATUS_IGNORE);")]
+    [InlineData("MPI_Gather", "MPI_Gather(pickedUpObject, 1, MPI_INT, pickedUpObject, 1, MPI_INT, 0, MPI_COMM_WORLD);")]
+    [InlineData("MPI_Sendrecv", "MPI_Sendrecv(pickedUpObject, 1, MPI_INT, 0, 0, pickedUpObject, 1, MPI_INT, 0, 0, MPI_COMM_WORLD, MPI_STATUS_IGNORE);")]
+    public void MPICallsGetTheirArgumentsAtTheirPlaceInTheC(string name, string call)
+    {
+        Game.Start();
+        Control control = new Control(JsonUtility.FromJson<ControlsWrapper>(Resources.Load<TextAsset>("controls").text).controls.Single(c => c.Name == name));
+        control.arguments.AddRange(Enumerable.Repeat(new Argument { name = "0", argumentType = Argument.ArgumentType.Integer }, control.maxParameters));
+        string code = System.Text.RegularExpressions.Regex.Replace(ConvertToCode.StartConvert(new[] { control }), "<[^>]*>", "");
+        Assert.Contains("\t" + call + "\n", code);
     }
 
     [Fact]
