@@ -179,7 +179,7 @@ public class Player
 
     #region Pointer
 
-    PointerEventData EventData() => new PointerEventData { position = Input.mousePosition, pointerEnter = hovered.FirstOrDefault() };
+    PointerEventData EventData() => new PointerEventData { position = Input.mousePosition };
 
     static GameObject Handler<T>(GameObject go) where T : class
     {

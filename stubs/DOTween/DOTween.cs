@@ -24,7 +24,7 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    public enum Ease { Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCirc, OutCirc, InOutCirc }
+    public enum Ease { Linear, OutQuad, InCirc, OutCirc }
 
     public enum AxisConstraint { None, X, Y, Z, W }
 
@@ -79,14 +79,8 @@ namespace DG.Tweening
             switch (ease)
             {
                 case Ease.Linear: return t;
-                case Ease.InSine: return 1 - (float)Math.Cos(t * Math.PI / 2);
-                case Ease.OutSine: return (float)Math.Sin(t * Math.PI / 2);
-                case Ease.InOutSine: return -((float)Math.Cos(Math.PI * t) - 1) / 2;
-                case Ease.InQuad: return t * t;
-                case Ease.InOutQuad: return t < 0.5f ? 2 * t * t : 1 - (-2 * t + 2) * (-2 * t + 2) / 2;
                 case Ease.InCirc: return 1 - (float)Math.Sqrt(1 - t * t);
                 case Ease.OutCirc: return (float)Math.Sqrt(1 - (t - 1) * (t - 1));
-                case Ease.InOutCirc: return t < 0.5f ? (1 - (float)Math.Sqrt(1 - 4 * t * t)) / 2 : ((float)Math.Sqrt(1 - (-2 * t + 2) * (-2 * t + 2)) + 1) / 2;
                 default: return 1 - (1 - t) * (1 - t);
             }
         }

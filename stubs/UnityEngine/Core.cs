@@ -39,10 +39,8 @@ namespace UnityEngine
 
         public static Vector3 mousePosition;
 
-        public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => up.Contains(key);
-        public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
         public static float GetAxis(string axisName) => axisName == "Mouse ScrollWheel" ? scroll : 0;
@@ -204,10 +202,8 @@ namespace UnityEngine
         }
 
         public bool isPlaying => m_Clip != null && startTime >= 0 && Time.time - startTime < m_Clip.length;
-        public float time => isPlaying ? Time.time - startTime : 0;
 
         public void Play() => startTime = Time.time;
-        public void Stop() => startTime = -1;
     }
 
     public struct AnimatorStateInfo
@@ -232,8 +228,6 @@ namespace UnityEngine
     {
         public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.isActiveAndEnabled);
     }
-
-    public enum LightType { Spot, Directional, Point }
 
     public class Light : Behaviour
     {
@@ -335,7 +329,6 @@ namespace UnityEngine
     {
         public float alpha = 1;
         public bool blocksRaycasts = true;
-        public bool interactable = true;
     }
 
     public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }

@@ -20,7 +20,6 @@ namespace UnityEngine.EventSystems
     public class PointerEventData : BaseEventData
     {
         public Vector2 position;
-        public GameObject pointerEnter;
     }
 
     public class EventSystem : Behaviour
