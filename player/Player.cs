@@ -11,6 +11,7 @@ using ProBuilder2.Common;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 public class Player
@@ -24,7 +25,8 @@ public class Player
     GameObject dragged;
     public bool Quit { get; private set; }
 
-    // Starts the game at the main menu, as a fresh start of the player does.
+    // Starts the game at the main menu, as a fresh start of the player does: the game's static MPI
+    // state is as a new process has it.
     public Player()
     {
         Engine.Reset();
@@ -35,17 +37,15 @@ public class Player
         MPIInterpreter.scatterHandler = null;
         MPIInterpreter.gatherHandler = null;
         MPIInterpreter.numberOfFinalizedWorkers = 0;
-        if (SceneManagerIsEmpty())
+        if (SceneManager.sceneCountInBuildSettings == 0)
         {
             Scenes.Register();
             Prefabs.Register();
         }
         Application.quitting += () => Quit = true;
-        UnityEngine.SceneManagement.SceneManager.LoadScene(0);
+        SceneManager.LoadScene(0);
         Frames(FramesPerCommand);
     }
-
-    static bool SceneManagerIsEmpty() => UnityEngine.SceneManagement.SceneManager.sceneCountInBuildSettings == 0;
 
     public void Frames(int count)
     {

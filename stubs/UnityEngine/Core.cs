@@ -226,7 +226,17 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.isActiveAndEnabled);
+        static Camera cached;
+
+        // The first enabled camera, kept until it is disabled or destroyed.
+        public static Camera main
+        {
+            get
+            {
+                if (!cached || !cached.isActiveAndEnabled) cached = Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.isActiveAndEnabled);
+                return cached;
+            }
+        }
     }
 
     public class Light : Behaviour

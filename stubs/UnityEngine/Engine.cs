@@ -35,9 +35,10 @@ namespace UnityEngine
             foreach (Transform child in t.children) AddTree(child, all);
         }
 
-        static List<Behaviour> ActiveBehaviours()
+        // The scripts of the active objects.
+        static List<MonoBehaviour> ActiveBehaviours()
         {
-            return SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Behaviour>().ToList()).ToList();
+            return SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>().ToList()).ToList();
         }
 
         internal static void Call(Behaviour b, string name)
@@ -199,11 +200,11 @@ namespace UnityEngine
             Time.deltaTime = dt * Time.timeScale;
             Time.time += Time.deltaTime;
 
-            List<Behaviour> active = ActiveBehaviours();
-            List<Behaviour> starting;
+            List<MonoBehaviour> active = ActiveBehaviours();
+            List<MonoBehaviour> starting;
             while ((starting = active.Where(b => b.awoken && !b.started && b.isActiveAndEnabled).ToList()).Count > 0)
             {
-                foreach (Behaviour b in starting)
+                foreach (MonoBehaviour b in starting)
                 {
                     b.started = true;
                     if (b.isActiveAndEnabled) Call(b, "Start");
@@ -218,19 +219,19 @@ namespace UnityEngine
             {
                 Debug.LogException(e);
             }
-            foreach (Behaviour b in active) if (b.started && b.isActiveAndEnabled) Call(b, "Update");
+            foreach (MonoBehaviour b in active) if (b.started && b.isActiveAndEnabled) Call(b, "Update");
 
             DG.Tweening.DOTween.Update(Time.deltaTime);
 
-            List<Coroutine> running = active.OfType<MonoBehaviour>().Where(m => m.gameObject.activeInHierarchy).SelectMany(m => m.coroutines.ToList()).ToList();
+            List<Coroutine> running = active.Where(m => m.gameObject.activeInHierarchy).SelectMany(m => m.coroutines.ToList()).ToList();
             foreach (Coroutine c in running)
             {
                 if (c.done || c.waitingFor != null && !c.waitingFor.done) continue;
                 if (Time.frameCount >= c.resumeFrame && Time.time >= c.resumeTime) Step(c);
             }
 
-            foreach (Behaviour b in active) if (b.started && b.isActiveAndEnabled) Call(b, "LateUpdate");
-            foreach (UI.VerticalLayoutGroup layout in active.OfType<UI.VerticalLayoutGroup>()) if (layout) layout.Layout();
+            foreach (MonoBehaviour b in active) if (b.started && b.isActiveAndEnabled) Call(b, "LateUpdate");
+            foreach (UI.VerticalLayoutGroup layout in Object.FindObjectsOfType<UI.VerticalLayoutGroup>()) layout.Layout();
 
             foreach (var entry in destroyQueue.Where(e => e.time <= Time.time).ToList())
             {
