@@ -164,15 +164,21 @@ public class Player
     }
 
     // "#id", a name or a path as GameObject.Find takes it, or "text"; later parts search below.
-    public static GameObject Target(string target)
+    // Null when nothing on the screen matches.
+    public static GameObject Find(string target)
     {
         Transform found = null;
         foreach (string part in Regex.Matches(target, "\"[^\"]*\"|[^/]+").Select(m => m.Value))
         {
             found = Active(found).FirstOrDefault(t => Matches(t, part));
-            if (found == null) throw new ArgumentException("Nothing on the screen matches " + target);
+            if (found == null) return null;
         }
         return found.gameObject;
+    }
+
+    public static GameObject Target(string target)
+    {
+        return Find(target) ?? throw new ArgumentException("Nothing on the screen matches " + target);
     }
 
     #endregion

@@ -10,13 +10,6 @@ public class BoardTests
 
     static string ControlOf(int line) => Game.Id(Line(line).GetComponentInChildren<ActiveControlDraggable>());
 
-    static void Move(Player player, string what, string where)
-    {
-        player.Run("drag " + what);
-        player.Run("over " + where);
-        player.Run("drop");
-    }
-
     static string[] Texts(string parent) => GameObject.Find(parent).GetComponentsInChildren<TextMeshProUGUI>().Select(t => t.text).ToArray();
 
     [Fact]
@@ -79,7 +72,7 @@ public class BoardTests
         player.Place("MPI_Init");
         Assert.Equal(3, Game.Lines().Count);
 
-        Move(player, ControlOf(0), "Sidebar");
+        player.Move(ControlOf(0), "Sidebar");
         Assert.Equal(new[] { "MPI_Finalize", "Action" }, Game.Lines());
         Assert.Equal(1, sidebarInit.color.a);
         Assert.Equal(new[] { "1", "2" }, Texts("CodeLines"));
@@ -90,7 +83,7 @@ public class BoardTests
     {
         Player player = Game.Level(4);
         player.Program("Action Crate", "GoTo Button", "If Rank == 0", "Action Platform", "End");
-        Move(player, ControlOf(1), Game.Id(Line(0)));
+        player.Move(ControlOf(1), Game.Id(Line(0)));
         Assert.Equal(new[] { "GoTo Button", "Action Crate", "If Rank == 0", "Action Platform", "End" }, Game.Lines());
 
         player.Run("drag " + ControlOf(1));
@@ -100,7 +93,7 @@ public class BoardTests
         Assert.Equal(new[] { "GoTo Button", "If Rank == 0", "Action Platform", "End" }, Game.Lines());
         Assert.DoesNotContain(Object.FindObjectsOfType<ArgumentDraggable>(), a => a.argument.name == "Crate" && a is ActiveArgumentDraggable);
 
-        Move(player, ControlOf(1), "Sidebar");
+        player.Move(ControlOf(1), "Sidebar");
         Assert.Equal(new[] { "GoTo Button", "Action Platform" }, Game.Lines());
         Assert.Empty(Object.FindObjectsOfType<BezierCurve>());
     }
@@ -115,16 +108,16 @@ public class BoardTests
         Assert.NotNull(Line(1).Find("Tab"));
         Assert.Null(Line(0).Find("Tab"));
 
-        Move(player, ControlOf(2), Game.Id(Line(0)));
+        player.Move(ControlOf(2), Game.Id(Line(0)));
         Assert.Equal(new[] { "CompilerError: The 'End' control must be under an 'If' control." }, Game.Console());
-        Move(player, ControlOf(0), "ActiveControlsScrollPanel");
+        player.Move(ControlOf(0), "ActiveControlsScrollPanel");
         Assert.Empty(Game.Console());
 
         player.Place("Else", Game.Id(Line(1)));
         Assert.Equal(new[] { "CompilerError: Must have an 'End' control before 'Else' control." }, Game.Console());
-        Move(player, ControlOf(1), "ActiveControlsScrollPanel");
+        player.Move(ControlOf(1), "ActiveControlsScrollPanel");
         Assert.Equal(new[] { "CompilerError: The 'End' control must be under an 'If' control." }, Game.Console());
-        Move(player, ControlOf(1), "ActiveControlsScrollPanel");
+        player.Move(ControlOf(1), "ActiveControlsScrollPanel");
         Assert.Empty(Game.Console());
         Assert.Equal(new[] { "If Rank == 0", "Action Crate", "End", "Else", "End" }, Game.Lines());
     }
@@ -134,7 +127,7 @@ public class BoardTests
     {
         Player player = Game.Level(4);
         player.Program("Action Crate", "GoTo");
-        Move(player, Game.Id(Line(0).GetComponentInChildren<ArgumentDraggable>()), Game.Id(Line(1)) + "/TempArgument");
+        player.Move(Game.Id(Line(0).GetComponentInChildren<ArgumentDraggable>()), Game.Id(Line(1)) + "/TempArgument");
         Assert.Equal(new[] { "Action", "GoTo Crate" }, Game.Lines());
 
         player.Argue(0, "Rank");
@@ -144,7 +137,7 @@ public class BoardTests
         player.Wait(1);
         Assert.Equal(Vector3.zero, Game.Worker(0).transform.Find("Model").localPosition);
 
-        Move(player, Game.Id(Line(0).GetComponentInChildren<ArgumentDraggable>()), "Sidebar");
+        player.Move(Game.Id(Line(0).GetComponentInChildren<ArgumentDraggable>()), "Sidebar");
         Assert.Equal(new[] { "Action", "GoTo Crate" }, Game.Lines());
         Assert.Empty(Game.Console());
     }

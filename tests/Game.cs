@@ -34,7 +34,7 @@ static class Game
 
     public static string Id(Component c) => "#" + c.gameObject.GetInstanceID();
 
-    public static bool Shown(string name) => Object.FindObjectsOfType<Transform>().Any(t => t.name == name || t.name == name + "(Clone)");
+    public static bool Shown(string name) => Player.Find(name) != null;
 
     // Each line of the program: the control's name and its arguments.
     public static List<string> Lines() => Content.Cast<Transform>().Select(w => string.Join(" ", w.GetComponentsInChildren<TextMeshProUGUI>().Select(t => t.text))).ToList();
@@ -45,12 +45,18 @@ static class Game
 
     public static string Holds(int rank) => Worker(rank).PickedUpObject == null ? null : Worker(rank).PickedUpObject.Name;
 
+    // Drags what is on the screen onto the target and drops it there.
+    public static void Move(this Player player, string what, string target)
+    {
+        player.Run("drag " + what);
+        player.Run("over " + target);
+        player.Run("drop");
+    }
+
     // Drags a control from the sidebar onto the target: the end of the program by default.
     public static void Place(this Player player, string control, string target = "ActiveControlsScrollPanel")
     {
-        player.Run($"drag Sidebar/\"{control}\"");
-        player.Run($"over {target}");
-        player.Run("drop");
+        player.Move($"Sidebar/\"{control}\"", target);
     }
 
     // Drags arguments from the sidebar into the control on the given line.
@@ -58,9 +64,7 @@ static class Game
     {
         foreach (string argument in arguments)
         {
-            player.Run($"drag Sidebar/\"{argument}\"");
-            player.Run($"over {Id(Content.GetChild(line))}/TempArgument");
-            player.Run("drop");
+            player.Move($"Sidebar/\"{argument}\"", $"{Id(Content.GetChild(line))}/TempArgument");
         }
     }
 

@@ -46,9 +46,7 @@ public class SceneryTests
         player.Run("set FXSlider 0.7");
         player.Run("click BackButton");
         player.Run("key Escape");
-        player.Run("drag Sidebar/\"Action\"");
-        player.Run("over ActiveControlsScrollPanel");
-        player.Run("drop");
+        player.Place("Action");
 
         List<AudioSource> sounds = Object.FindObjectsOfType<AudioSource>().Where(s => s.name == "Sound Object").ToList();
         Assert.Equal(new[] { "DraggedControl", "PlacedControl" }, sounds.Select(s => s.clip.name));

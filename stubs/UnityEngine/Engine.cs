@@ -348,7 +348,6 @@ namespace UnityEngine
             {
                 if (c is Transform) continue;
                 Component n = (Component)Activator.CreateInstance(c.GetType());
-                FillEmptyCollections(n);
                 n.owner = copy;
                 copy.components.Add(n);
                 map[c] = n;
