@@ -1,5 +1,5 @@
 // The host's part: `dotnet run --project player` starts the game at the main menu and reads one
-// command a line from standard input (see shared/DESIGN.md for the commands).
+// command a line from standard input (see README.md for the commands).
 using System;
 
 public static class Program

@@ -80,10 +80,6 @@ public static class Scenes
         {
             Worker(level, rank);
         }
-        if (level >= 9)
-        {
-            Pickup<InteractablePickup>(Renderer("Part", null, new Vector3(9, 0.25f, -4), itemMaterial), "Part", "Blue");
-        }
         if (level <= tutorials.Length)
         {
             GameObject tutorial = New("Tutorial", null);

@@ -106,6 +106,7 @@ public class GameHandler : MonoBehaviour
         if (eraseScene)
         {
             FaderBehaviour._instance.StartFadeOut(() => { SceneManager.LoadScene(currentLevel); }, .25f);
+            Time.timeScale = 1f;
         }
         else
         {
@@ -183,6 +184,7 @@ public class GameHandler : MonoBehaviour
     {
         currentLevel = 0;
         FaderBehaviour._instance.StartFadeOut(() => { SceneManager.LoadScene(0); }, 1f);
+        Time.timeScale = 1f;
     }
 
     GameObject levelCompletedObject;

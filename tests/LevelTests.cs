@@ -77,6 +77,20 @@ public class LevelTests
     }
 
     [Fact]
+    public void LevelsNineAndTenAreWonOnTheFirstPlayByAssemblingWithTheDroppedPart()
+    {
+        foreach (int level in new[] { 9, 10 })
+        {
+            Player player = Game.Level(level);
+            player.Program("MPI_Init", "MPI_Comm_rank", "Action Crate", "Action Platform", "Action Button", "If Rank == 0", "Action Cube", "End", "MPI_Scatter 0",
+                "Disassemble", "If Rank % 2 == 1", "Action Inverter", "End", "Assemble Part", "Action Platform", "Action Button", "MPI_Finalize");
+            player.Play(40);
+            Assert.Empty(Game.Console());
+            Assert.True(Game.Shown("LevelCompleted"));
+        }
+    }
+
+    [Fact]
     public void TheCodeViewShowsTheLastRunAsCWithMPICalls()
     {
         Player player = Game.Level(4);

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using TMPro;
 using UnityEngine;
@@ -103,6 +105,26 @@ public class MenuTests
     }
 
     [Fact]
+    public void SettingsAndProgressAreKeptInAFileBesideTheProgramForTheNextStart()
+    {
+        Player player = Game.Start();
+        player.Run("click SettingsButton");
+        player.Run("set MusicSlider 0.4");
+        PlayerPrefs.SetInt("Level1Stars", 2);
+        Assert.Contains("\"MusicVolume\":0.4", File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "PlayerPrefs.json")));
+
+        player = new Player();
+        player.Wait(1);
+        Assert.Equal(0.4f, GameObject.Find("BackgroundMusic").GetComponent<AudioSource>().volume);
+        Assert.Equal(2, PlayerPrefs.GetInt("Level1Stars"));
+        player.Run("click DeleteButton");
+        player = new Player();
+        player.Wait(1);
+        Assert.Equal(1, GameObject.Find("BackgroundMusic").GetComponent<AudioSource>().volume);
+        Assert.False(PlayerPrefs.HasKey("Level1Stars"));
+    }
+
+    [Fact]
     public void DeleteErasesProgressAndSettingsAndExitQuits()
     {
         Player player = Game.Start();
@@ -140,5 +162,35 @@ public class MenuTests
         player.Run("click MainMenuButton");
         player.Wait(2);
         Assert.Equal(0, SceneManager.GetActiveScene().buildIndex);
+    }
+
+    [Fact]
+    public void TheEscapeMenuSettingsAndFadesWorkWhileAnErrorPausesTheGame()
+    {
+        Player player = Game.Level(1);
+        player.Program("Action Platform");
+        player.Play(4);
+        player.Run("key Escape");
+        player.Wait(0.5f);
+        Assert.Equal(Vector3.one, GameObject.Find("ESCMenu(Clone)/Panel").transform.localScale);
+        player.Run("click SettingsButton");
+        player.Wait(0.5f);
+        Assert.Equal(1.8f, GameObject.Find("SettingsScreen(Clone)/Panel").transform.localScale.x, 2);
+        player.Run("click BackButton");
+        player.Wait(0.5f);
+        player.Run("click RestartLevelButton");
+        player.Wait(1);
+        player.Run("click Close");
+        player.Run("click OpenControlboardButton");
+        player.Program("Action Crate");
+        player.Play(4);
+        Assert.Equal("Crate", Game.Holds(0));
+
+        player.Run("click PauseButton");
+        player.Run("key Escape");
+        player.Run("click MainMenuButton");
+        player.Wait(2);
+        Assert.Equal(0, SceneManager.GetActiveScene().buildIndex);
+        Assert.Equal(1, Time.timeScale);
     }
 }

@@ -111,7 +111,8 @@ public class RunTests
         player.Play(12);
         Assert.Equal(0.125f, Game.Worker(2).PickedUpObject.transform.localScale.x, 3);
         Assert.Contains("NullReference (1): Can't assemble object part(Clone), parts does not have the same color.", Game.Console());
-        Assert.Contains(Object.FindObjectsOfType<InteractablePickup>(), p => p.Name == "part" && p.color == "Orange" && p.transform.parent == null);
+        Assert.Equal("Orange", Game.Worker(1).PickedUpObject.color);
+        Assert.Contains(Object.FindObjectsOfType<InteractablePickup>(), p => p.Name == "part" && p.color == "Blue" && p.transform.parent == null);
     }
 
     [Fact]

@@ -1,5 +1,6 @@
 // Stand-in for DG.Tweening (DOTween package): tweens that move, turn, scale and fade their target
-// over scaled time, frame by frame, with eases, loops and completion callbacks.
+// frame by frame, with eases, loops and completion callbacks. As the project's DOTween setting had
+// it, a tween runs on unscaled time unless SetUpdate(false) asks for the time scale.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -40,7 +41,7 @@ namespace DG.Tweening
         internal int loops = 1;
         internal Ease ease = Ease.OutQuad;
         internal bool speedBased;
-        internal bool independentUpdate;
+        internal bool independentUpdate = true;
         internal TweenCallback onComplete;
         internal bool active = true;
 

@@ -77,17 +77,56 @@ namespace UnityEngine
         public static void LogException(Exception exception) => Console.WriteLine(exception.GetType().Name + ": " + exception.Message + "\n" + exception.StackTrace);
     }
 
+    // Kept in one file next to the running program, as Unity keeps them on disk: read on first use,
+    // written whenever a value changes.
     public static class PlayerPrefs
     {
-        static readonly Dictionary<string, object> values = new Dictionary<string, object>();
+        static readonly string path = Path.Combine(AppContext.BaseDirectory, "PlayerPrefs.json");
+        static Dictionary<string, object> values;
 
-        public static bool HasKey(string key) => values.ContainsKey(key);
-        public static void SetInt(string key, int value) => values[key] = value;
-        public static void SetFloat(string key, float value) => values[key] = value;
-        public static int GetInt(string key, int defaultValue = 0) => values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0) => values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
-        public static void DeleteAll() => values.Clear();
-        public static void Save() { }
+        static Dictionary<string, object> Values
+        {
+            get
+            {
+                if (values != null) return values;
+                values = new Dictionary<string, object>();
+                if (!File.Exists(path)) return values;
+                JsonElement saved = JsonDocument.Parse(File.ReadAllText(path)).RootElement;
+                foreach (JsonProperty p in saved.GetProperty("ints").EnumerateObject()) values[p.Name] = p.Value.GetInt32();
+                foreach (JsonProperty p in saved.GetProperty("floats").EnumerateObject()) values[p.Name] = p.Value.GetSingle();
+                return values;
+            }
+        }
+
+        public static bool HasKey(string key) => Values.ContainsKey(key);
+        public static void SetInt(string key, int value) => Set(key, value);
+        public static void SetFloat(string key, float value) => Set(key, value);
+        public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
+        public static float GetFloat(string key, float defaultValue = 0) => Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
+
+        public static void DeleteAll()
+        {
+            Values.Clear();
+            Save();
+        }
+
+        public static void Save()
+        {
+            File.WriteAllText(path, JsonSerializer.Serialize(new
+            {
+                ints = Values.Where(v => v.Value is int).ToDictionary(v => v.Key, v => v.Value),
+                floats = Values.Where(v => v.Value is float).ToDictionary(v => v.Key, v => v.Value)
+            }));
+        }
+
+        static void Set(string key, object value)
+        {
+            Values[key] = value;
+            Save();
+        }
+
+        // The host's side: a fresh start reads them from the file again.
+        internal static void Unload() => values = null;
     }
 
     public class TextAsset : Object

@@ -285,6 +285,7 @@ namespace UnityEngine
             Time.timeScale = 1;
             Time.frameCount = 0;
             Input.Reset();
+            PlayerPrefs.Unload();
         }
     }
 
