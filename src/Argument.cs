@@ -46,7 +46,9 @@ public class Argument
     {
         switch (argumentType)
         {
-            case ArgumentType.Operator: return Color.gray;
+            case ArgumentType.Operator:
+            case ArgumentType.BoolOperator:
+            case ArgumentType.PossibleLogic: return Color.gray;
             case ArgumentType.Variable: return Color.green;
             case ArgumentType.Object: return Color.yellow;
             case ArgumentType.Integer: return Color.magenta;

@@ -13,11 +13,26 @@ public class Bracket
 
     public int StartIndex
     {
-        get { return controlDraggable.transform.GetSiblingIndex(); }
+        get { return RunIndex(controlDraggable.transform); }
     }
 
     public int EndIndex
     {
-        get { return bracketObject.transform.GetSiblingIndex();}
+        get { return RunIndex(bracketObject.transform);}
+    }
+
+    // The place among the blocks that run: End blocks have no control and are left out of a run.
+    static int RunIndex(Transform wrapper)
+    {
+        int index = 0;
+        for (int i = 0; i < wrapper.GetSiblingIndex(); i++)
+        {
+            ControlDraggable draggable = wrapper.parent.GetChild(i).GetComponentInChildren<ControlDraggable>();
+            if (draggable != null && draggable.control != null)
+            {
+                index++;
+            }
+        }
+        return index;
     }
 }

@@ -5,7 +5,7 @@ public class FXAudioBehaviour : MonoBehaviour
 {
 	public static FXAudioBehaviour _instance;
 
-	float volume;
+	float volume = 1;
 
 	public enum Sounds { PlacedControl, DraggedControl, StarSound }
 

@@ -52,7 +52,7 @@ public class GameHandler : MonoBehaviour
         }
     }
 
-    public Control[] CurrentControls { get; set; }
+    public Control[] CurrentControls { get; set; } = new Control[0];
 
 
     private void Awake()

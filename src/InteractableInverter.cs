@@ -52,6 +52,7 @@ public class InteractableInverter : Interactable
         transform.Find("FX").gameObject.SetActive(false);
         yield return worker.AnimatePickup();
         worker.PickupItem(objectOnPlatform.GetComponent<InteractablePickup>());
+        objectOnPlatform = null;
         onFinished?.Invoke();
     }
 }

@@ -48,8 +48,8 @@ public class LogicInterpreter : Interpreter
         Argument arg = arguments[1];
         Argument param2 = arguments[2];
 
-        string value1 = param1.argumentType == Argument.ArgumentType.Variable ? caller.GetType().GetField(param1.name.ToLower()).GetValue(caller).ToString() : param1.name;
-        string value2 = param2.argumentType == Argument.ArgumentType.Variable ? caller.GetType().GetField(param2.name.ToLower()).GetValue(caller).ToString() : param2.name;
+        string value1 = param1.argumentType == Argument.ArgumentType.Variable ? ConvertFromArgumentToInt(param1).ToString() : param1.name;
+        string value2 = param2.argumentType == Argument.ArgumentType.Variable ? ConvertFromArgumentToInt(param2).ToString() : param2.name;
         arguments.RemoveRange(0, 3);
         bool sentenceHasModulo = false;
         if(arg.name == "%")

@@ -1,4 +1,6 @@
 using System.Linq;
+using System.Text.RegularExpressions;
+using TMPro;
 using UnityEngine;
 using Xunit;
 
@@ -85,11 +87,12 @@ public class RunTests
     [Theory]
     [InlineData("Action Inverter", "Orange")]
     [InlineData("Action Transformer", "White")]
-    public void TheInverterAndTheTransformerChangeTheHeldItemsColour(string block, string color)
+    [InlineData("Action Inverter|Action Inverter", "Blue")]
+    public void TheInverterAndTheTransformerChangeTheHeldItemsColour(string blocks, string color)
     {
         Player player = Game.Level(1);
-        player.Program("Action Crate", block);
-        player.Play(16);
+        player.Program(blocks.Split('|').Prepend("Action Crate").ToArray());
+        player.Play(28);
         Assert.Equal(color, Game.Worker(1).PickedUpObject.color);
     }
 
@@ -130,13 +133,28 @@ public class RunTests
     [InlineData("Rank < 2 AND Rank != 0", new[] { 1 })]
     [InlineData("Rank == 3 OR Rank <= 0", new[] { 0, 3 })]
     [InlineData("Rank >= 2 AND 1 > 0", new[] { 2, 3 })]
+    [InlineData("Rank_+_1 == 2", new[] { 1 })]
     public void IfRunsItsBodyOnlyWhereTheConditionHoldsAndElseOnTheOthers(string condition, int[] crate)
     {
-        Player player = Game.Level(4);
+        Player player = Game.Level(5);
         player.Program("MPI_Init", "MPI_Comm_rank", "If " + condition, "Action Crate", "End", "Else", "GoTo Button", "End", "Action Platform");
         player.Play(12);
         Assert.Equal(ranks.Select(r => crate.Contains(r) ? null : "RuntimeError (" + r + "): Can't place on platform; does not have an item picked up.").Where(l => l != null), Game.Console());
         Assert.All(crate, r => Assert.Contains(Object.FindObjectsOfType<InteractablePlatform>(), p => p.worker == Game.Worker(r) && p.GetComponentInChildren<InteractablePickup>() != null));
+    }
+
+    [Fact]
+    public void ANestedIfJumpsPastItsOwnEndAndItsCodeClosesEachBraceAfterItsBody()
+    {
+        Player player = Game.Level(4);
+        player.Program("MPI_Init", "MPI_Comm_rank", "If Rank < 2", "If Rank == 0", "Action Crate", "End", "End", "GoTo Button");
+        player.Play(10);
+        Assert.Equal(new[] { "Crate", null, null, null }, Holding());
+        Assert.All(ranks, r => Assert.True(Vector3.Distance(Model(r).position, Game.Worker(r).transform.position + new Vector3(2, 0, -1)) <= 0.1f));
+
+        player.Run("key C");
+        string code = Regex.Replace(GameObject.Find("CodeText").GetComponent<TextMeshProUGUI>().text, "<[^>]*>", "");
+        Assert.Contains("\t\tif(rank == 0)\n\t\t{\n\t\t\tAction(crate);\n\n\t\t}\n\n\t}\n\tGoTo(button);", code);
     }
 
     [Fact]
