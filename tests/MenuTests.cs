@@ -139,47 +139,29 @@ public class MenuTests
     }
 
     [Fact]
-    public void EscapeOpensAndClosesTheMenuThatRestartsOpensSettingsAndLeaves()
-    {
-        Player player = Game.Level(1);
-        player.Run("key Escape");
-        player.Wait(0.5f);
-        Assert.True(Game.Shown("ESCMenu"));
-        player.Run("key Escape");
-        player.Wait(0.5f);
-        Assert.False(Game.Shown("ESCMenu"));
-
-        player.Run("key Escape");
-        player.Run("click SettingsButton");
-        Assert.True(Game.Shown("SettingsScreen"));
-        int board = GameObject.Find("ControlBoard").GetInstanceID();
-        player.Run("click RestartLevelButton");
-        player.Wait(1);
-        Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
-        Assert.NotEqual(board, GameObject.Find("ControlBoard").GetInstanceID());
-
-        player.Run("key Escape");
-        player.Run("click MainMenuButton");
-        player.Wait(2);
-        Assert.Equal(0, SceneManager.GetActiveScene().buildIndex);
-    }
-
-    [Fact]
-    public void TheEscapeMenuSettingsAndFadesWorkWhileAnErrorPausesTheGame()
+    public void EscapeOpensAndClosesTheMenuThatRestartsOpensSettingsAndLeavesEvenWhileAnErrorPausesTheGame()
     {
         Player player = Game.Level(1);
         player.Program("Action Platform");
         player.Play(4);
         player.Run("key Escape");
         player.Wait(0.5f);
+        Assert.True(Game.Shown("ESCMenu"));
         Assert.Equal(Vector3.one, GameObject.Find("ESCMenu(Clone)/Panel").transform.localScale);
+        player.Run("key Escape");
+        player.Wait(0.5f);
+        Assert.False(Game.Shown("ESCMenu"));
+
+        player.Run("key Escape");
         player.Run("click SettingsButton");
         player.Wait(0.5f);
+        Assert.True(Game.Shown("SettingsScreen"));
         Assert.Equal(1.8f, GameObject.Find("SettingsScreen(Clone)/Panel").transform.localScale.x, 2);
-        player.Run("click BackButton");
-        player.Wait(0.5f);
+        int board = GameObject.Find("ControlBoard").GetInstanceID();
         player.Run("click RestartLevelButton");
         player.Wait(1);
+        Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
+        Assert.NotEqual(board, GameObject.Find("ControlBoard").GetInstanceID());
         player.Run("click Close");
         player.Run("click OpenControlboardButton");
         player.Program("Action Crate");
