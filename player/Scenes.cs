@@ -137,7 +137,10 @@ public static class Scenes
         Add<Animator>(model);
         New("PickupPos", model.transform, new Vector3(0, 1, 0.5f));
 
-        Pickup<InteractablePickup>(Renderer("Crate", worker.transform, new Vector3(0, 0.25f, 2), itemMaterial), "Crate", "Blue");
+        if (level != 3 || rank == 0)
+        {
+            Pickup<InteractablePickup>(Renderer("Crate", worker.transform, new Vector3(0, 0.25f, 2), itemMaterial), "Crate", "Blue");
+        }
 
         GameObject platform = New("Platform", worker.transform, new Vector3(2, 0, 2));
         New("Particle System", platform.transform);

@@ -63,7 +63,7 @@ public class LevelTests
     public void FromLevelThreeTheWinWaitsForEveryWorkerToFinalize()
     {
         Player player = Game.Level(3);
-        player.Program("MPI_Init", "Action Crate", "Action Platform", "Action Button");
+        player.Program("MPI_Init", "MPI_Comm_rank", "If Rank == 0", "Action Crate", "Action Platform", "Action Button", "End");
         player.Play(12);
         Assert.False(Game.Shown("LevelCompleted"));
 
@@ -144,6 +144,18 @@ public class LevelTests
         player.Run("click Window5/Close");
         Assert.False(Game.Shown("Tutorial"));
         Assert.Equal(5, GameObject.Find("ObjectsContent").transform.childCount);
+    }
+
+    [Fact]
+    public void LevelThreeTutorialMovesOnWhenARunCannotFindTheCrate()
+    {
+        Player player = Game.Level(3, false);
+        player.Run("click OpenControlboardButton");
+        player.Program("Action Crate");
+        Assert.True(Game.Shown("Window0"));
+        player.Play(4);
+        Assert.Contains("NullReference (1): Can't find object Crate.", Game.Console());
+        Assert.True(Game.Shown("Window1"));
     }
 
     [Theory]
