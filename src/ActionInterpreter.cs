@@ -49,13 +49,19 @@ public class ActionInterpreter : Interpreter
             return;
         }
 
+        if (caller.PickedUpObject == null)
+        {
+            ExceptionHandler._instance.RuntimeError("Does not have an item picked up.", caller);
+            return;
+        }
+
         //If the caller has an object that has compute nodes
         if(caller.PickedUpObject.partIndex == -1)
         {
             ExceptionHandler._instance.RuntimeError($"Can't assemble object {caller.PickedUpObject.name}, doesn't have any parts to disassemble.", caller, ExceptionObject.ExceptionType.NullReferenceException);
             return;
         }
-        else if((interactableObject as InteractablePickup).color != caller.PickedUpObject.color)
+        else if((interactableObject as InteractablePickup)?.color != caller.PickedUpObject.color)
         {
             ExceptionHandler._instance.RuntimeError($"Can't assemble object {caller.PickedUpObject.name}, parts does not have the same color.", caller, ExceptionObject.ExceptionType.NullReferenceException);
             return;
@@ -70,6 +76,12 @@ public class ActionInterpreter : Interpreter
 
     private void Disassemble()
     {
+        if (caller.PickedUpObject == null)
+        {
+            ExceptionHandler._instance.RuntimeError("Does not have an item picked up.", caller);
+            return;
+        }
+
         //If the caller has an object that has compute nodes
         if (caller.PickedUpObject.transform.childCount < 2)
         {

@@ -22,16 +22,7 @@ public class ActiveControlDraggable : ControlDraggable
         rectTransform = wrapper.GetComponent<RectTransform>();
         CheckIfInsideBracket();
         Controlboard._instance.raycastState += SetCanvasGroupState;
-        Controlboard._instance.removedControl += () =>
-        {
-            if (this != null)
-            {
-                StartCoroutine(WaitOneFrame(() =>
-                {
-                    CheckIfInsideBracket();
-                }));
-            }
-        };
+        Controlboard._instance.removedControl += CheckIfInsideBracketNextFrame;
 
         trashCan = transform.Find("TrashCan").GetComponent<CanvasGroup>();
         trashCan.transform.GetComponent<Image>().color = GetComponent<Image>().color;
@@ -47,6 +38,16 @@ public class ActiveControlDraggable : ControlDraggable
         ignoreSiblingIndexChanges = true;
         Utility.WaitFrames(10, () => ignoreSiblingIndexChanges = false);
 
+    }
+    void CheckIfInsideBracketNextFrame()
+    {
+        if (this != null)
+        {
+            StartCoroutine(WaitOneFrame(() =>
+            {
+                CheckIfInsideBracket();
+            }));
+        }
     }
     IEnumerator WaitOneFrame(Action action)
     {
@@ -157,15 +158,6 @@ public class ActiveControlDraggable : ControlDraggable
     void OnDisable()
     {
         Controlboard._instance.raycastState -= SetCanvasGroupState;
-        Controlboard._instance.removedControl -= () =>
-        {
-            if (this != null)
-            {
-                StartCoroutine(WaitOneFrame(() =>
-                {
-                    CheckIfInsideBracket();
-                }));
-            }
-        };
+        Controlboard._instance.removedControl -= CheckIfInsideBracketNextFrame;
     }
 }

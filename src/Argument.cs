@@ -21,7 +21,7 @@ public class Argument
         {
             // With no override, the identifier is built from name: a single word is lowercased, so
             // "Count" becomes "count", and two words become camel case.
-            if (overrideCodeName == null)
+            if (string.IsNullOrEmpty(overrideCodeName))
             {
                 string[] split = name.Split(' ');
                 if (split.Length == 1)

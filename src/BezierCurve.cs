@@ -57,13 +57,13 @@ public class BezierCurve : MonoBehaviour
                 int nodeIndex = j * 3;
                 Vector3 pos = CalculateCubicBezierPoint(t, controlPoints[nodeIndex].position, controlPoints[nodeIndex + 1].position, controlPoints[nodeIndex + 2].position, controlPoints[nodeIndex + 3].position);
             
-                if (lines.Count != segmentCount)
+                if (lines.Count != segmentCount * curveCount)
                 {
                     lines.Add(MakeLine(prev.x, prev.y, pos.x, pos.y, Color.red).gameObject);
                 }
                 else
                 {
-                    SetRectTransform(lines[i - 1].GetComponent<RectTransform>(), prev.x, prev.y, pos.x, pos.y);
+                    SetRectTransform(lines[j * segmentCount + i - 1].GetComponent<RectTransform>(), prev.x, prev.y, pos.x, pos.y);
                 }
                 prev = pos;
             }
@@ -78,9 +78,8 @@ public class BezierCurve : MonoBehaviour
     public Vector3[] CreateBezierCurvePoints(Vector3[] controlPoints, int segmentCount)
     {
         List<Vector3> restultList = new List<Vector3>();
-        // This also rewrites the curveCount field that DrawCurve reads, so calling this with an
-        // array of a different length changes how many curves DrawCurve draws.
-        curveCount = controlPoints.Length / 3;
+        // A local count, so the curveCount field that DrawCurve reads stays as Start set it.
+        int curveCount = controlPoints.Length / 3;
         for (int j = 0; j < curveCount; j++)
         {
             for (int i = 1; i <= segmentCount; i++)

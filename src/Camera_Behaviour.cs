@@ -148,12 +148,12 @@ public class Camera_Behaviour : MonoBehaviour
             aDown = false;
         }
         // On a middle-button press, the current cursor position becomes the pan starting point,
-        // and the cursor is locked and hidden while the button is held.
+        // and the cursor is kept inside the window and hidden while the button is held.
         if (Input.GetMouseButtonDown(2))
         {
             mouseScrollWheelDown = true;
             startScrollWheelMousePosition = Input.mousePosition;
-            Cursor.lockState = CursorLockMode.Locked;
+            Cursor.lockState = CursorLockMode.Confined;
             Cursor.visible = false;
         }
         if (Input.GetMouseButtonUp(2))
@@ -162,13 +162,13 @@ public class Camera_Behaviour : MonoBehaviour
             Cursor.lockState = CursorLockMode.None;
             Cursor.visible = true;
         }
-        // A right-button press locks the cursor but does not hide it; on release the cursor is
-        // unlocked and shown again.
+        // A right-button press keeps the cursor inside the window but does not hide it; on release
+        // the cursor is freed and shown again.
         if (Input.GetMouseButtonDown(1))
         {
             rightMouseDown = true;
             startRightMousePosition = Input.mousePosition;
-            Cursor.lockState = CursorLockMode.Locked;
+            Cursor.lockState = CursorLockMode.Confined;
         }
         if (Input.GetMouseButtonUp(1))
         {

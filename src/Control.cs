@@ -11,7 +11,7 @@ public class Control
     public string CodeName {
         get
         {
-            if (overrideCodeName != null)
+            if (!string.IsNullOrEmpty(overrideCodeName))
                 return this.overrideCodeName;
             return Name;
         }

@@ -54,10 +54,11 @@ public class ControlDraggable : Draggable
     {
         while (isDragging)
         {
-            if (!Controlboard._instance.mouseOverActiveControlsContent && tempChild != null)
+            if (!Controlboard._instance.mouseOverActiveControlsContent)
             {
                 //Destory temp
-                Destroy(tempChild);
+                if (tempChild != null)
+                    Destroy(tempChild);
 
                 yield return 0;
                 continue;

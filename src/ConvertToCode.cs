@@ -72,7 +72,7 @@ public static class ConvertToCode
                 }
             }
         }
-        if (parameters.Count > 1)
+        if (parameters.Count > 1 || control.arguments.Count == 0)
         {
             for (int i = 0; i < parameters.Count; i++)
             {

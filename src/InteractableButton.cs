@@ -25,7 +25,7 @@ public class InteractableButton : Interactable
         yield return new WaitForSeconds(.35f);
         GetComponent<MeshRenderer>().material.SetColor("_EmissionColor", Color.green);
         worker.Animate("Idle");
-        FindObjectsOfType<InteractablePlatform>().FirstOrDefault(x => x.worker.rank == worker.rank).ConsumeObject();
+        FindObjectsOfType<InteractablePlatform>().FirstOrDefault(x => x.worker.rank == worker.rank)?.ConsumeObject();
         onFinished?.Invoke();
 
         yield return new WaitForSeconds(1f);

@@ -2,6 +2,7 @@ using DG.Tweening;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public class InteractablePickup : Interactable
@@ -44,6 +45,9 @@ public class InteractablePickup : Interactable
             HaveOneColor();
         }
 
+        // Own copies, so recolouring them leaves the material assets that other pickups share.
+        dissolveMats = dissolveMats.Select(m => Instantiate(m)).ToArray();
+        invertMats = invertMats.Select(m => Instantiate(m)).ToArray();
         if (color != null && color != "Splitted" && color != "")
         {
             ChangeMaterials();
@@ -193,6 +197,7 @@ public class InteractablePickup : Interactable
         if (worker.PickedUpObject != null)
         {
             ExceptionHandler._instance.RuntimeError("Can't pick up object: already have an item picked up.", worker, ExceptionObject.ExceptionType.NullReferenceException);
+            return;
         }
         StartCoroutine(WaitSeconds());
     }

@@ -83,7 +83,7 @@ public class LevelTutorial : MonoBehaviour
         activeTutorial = tutorialWindows[++tutorialIteration].gameObject;
         activeTutorial.SetActive(true);
         activeTutorial.transform.Find("Close").GetComponent<StandardButton>().SetButtonActions((_) => OnClose(), null, null);
-        highestIteration = tutorialIteration;
+        highestIteration = Math.Max(highestIteration, tutorialIteration);
         InstantiateTutorialIteration();
     }
 

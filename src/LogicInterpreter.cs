@@ -41,6 +41,7 @@ public class LogicInterpreter : Interpreter
     {
         if(arguments.Count < 3)
         {
+            ExceptionHandler._instance.RuntimeError($"Control '{control.Name}' does not have 3 arguments", caller);
             return;
         }
 

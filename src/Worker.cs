@@ -518,6 +518,7 @@ public class Worker : MonoBehaviour, IDisposable
         animator.Play("Idle");
         // Setting isStopped makes any running Move coroutine exit without continuing the chain.
         isStopped = true;
+        StopAllCoroutines();
         runTimeError = false;
         moveTween.Kill();
         rotTween.Kill();

@@ -88,6 +88,9 @@ public class BoardTests
 
         player.Run("drag " + ControlOf(1));
         player.Run("over Sidebar");
+        Assert.Null(Game.Content.Find("Temp"));
+        player.Frames(1);
+        Assert.Null(Game.Content.Find("Temp"));
         Assert.True(Line(0).parent.parent.GetComponentsInChildren<CanvasGroup>().Concat(GameObject.Find("ControlBoard").GetComponentsInChildren<CanvasGroup>()).Any(g => g.name == "TrashCan" && g.alpha > 0));
         player.Run("drop");
         Assert.Equal(new[] { "GoTo Button", "If Rank == 0", "Action Platform", "End" }, Game.Lines());

@@ -54,11 +54,14 @@ public class RunTests
     [Fact]
     public void ActionPicksUpAnItemAndFullHandsAreAnError()
     {
-        Player player = Game.Level(1);
-        player.Program("Action Crate", "Action Crate");
-        player.Play(6);
+        Player player = Game.Level(2);
+        player.Program("Action Crate", "Action Key");
+        player.Play(10);
         Assert.Equal("Crate", Game.Holds(0));
         Assert.Contains("NullReference (0): Can't pick up object: already have an item picked up.", Game.Console());
+        player.Run("click PauseButton");
+        player.Wait(2);
+        Assert.Equal("Crate", Game.Holds(0));
     }
 
     [Theory]
@@ -118,13 +121,16 @@ public class RunTests
         Assert.Contains(Object.FindObjectsOfType<InteractablePickup>(), p => p.Name == "part" && p.color == "Blue" && p.transform.parent == null);
     }
 
-    [Fact]
-    public void ACrateCannotBeDisassembled()
+    [Theory]
+    [InlineData("Action Crate|Disassemble", "NullReference (0): Can't disassemble object Crate, doesn't have any parts to disassemble.")]
+    [InlineData("Disassemble", "RuntimeError (0): Does not have an item picked up.")]
+    [InlineData("MPI_Init|MPI_Comm_rank|If Rank == 0|Action Cube|End|MPI_Scatter 0|Disassemble|Assemble Platform", "NullReference (0): Can't assemble object part(Clone), parts does not have the same color.")]
+    public void OnlyAHeldCubeIsDisassembledAndOnlyWithAPart(string program, string error)
     {
         Player player = Game.Level(9);
-        player.Program("Action Crate", "Disassemble");
-        player.Play(4);
-        Assert.Contains("NullReference (0): Can't disassemble object Crate, doesn't have any parts to disassemble.", Game.Console());
+        player.Program(program.Split('|'));
+        player.Play(10);
+        Assert.Contains(error, Game.Console());
     }
 
     [Theory]
@@ -157,13 +163,15 @@ public class RunTests
         Assert.Contains("\t\tif(rank == 0)\n\t\t{\n\t\t\tAction(crate);\n\n\t\t}\n\n\t}\n\tGoTo(button);", code);
     }
 
-    [Fact]
-    public void IfBeforeCommRankReportsTheMissingRank()
+    [Theory]
+    [InlineData("If Rank == 0", "Could not retrieve rank, did you forget to add MPI_Comm_rank?")]
+    [InlineData("MPI_Init|MPI_Comm_rank|If Rank ==", "Control 'If' does not have 3 arguments")]
+    public void AnIfThatCannotBeEvaluatedReportsWhy(string program, string error)
     {
         Player player = Game.Level(4);
-        player.Program("If Rank == 0", "Action Crate", "End");
+        player.Program(program.Split('|').Append("Action Crate").Append("End").ToArray());
         player.Play(2);
-        Assert.Contains("RuntimeError (0): Could not retrieve rank, did you forget to add MPI_Comm_rank?", Game.Console());
+        Assert.Contains("RuntimeError (0): " + error, Game.Console());
     }
 
     [Fact]
@@ -187,6 +195,9 @@ public class RunTests
     {
         Player player = Game.Level(6);
         player.Program("MPI_Init", "MPI_Comm_rank", "If Rank == 0", "Action Crate", "End", "MPI_Bcast 0");
+        player.Play(2.2f);
+        player.Run("click PlayButton");
+        player.Wait(3);
         player.Play(8);
         Assert.Equal(new[] { "Crate", "Crate", "Crate", "Crate" }, Holding());
     }

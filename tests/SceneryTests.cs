@@ -92,6 +92,8 @@ public class SceneryTests
         Vector3 moved = camera.position - before;
         Assert.True(moved.x * camera.forward.x + moved.y * camera.forward.y + moved.z * camera.forward.z > 0);
         before = camera.position;
+        player.Run("key Mouse2 0.5");
+        Assert.Equal(before, camera.position);
         player.Run("key Mouse2 0.5 Worker3/Model");
         Assert.NotEqual(before, camera.position);
         float yaw = camera.eulerAngles.y;

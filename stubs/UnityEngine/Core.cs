@@ -37,7 +37,14 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> up = new HashSet<KeyCode>();
         static float scroll;
 
-        public static Vector3 mousePosition;
+        static Vector3 pointer;
+
+        // A locked cursor stays at the centre of the screen, as in Unity.
+        public static Vector3 mousePosition
+        {
+            get => Cursor.lockState == CursorLockMode.Locked ? new Vector3(Screen.width / 2f, Screen.height / 2f) : pointer;
+            set => pointer = value;
+        }
 
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => up.Contains(key);
