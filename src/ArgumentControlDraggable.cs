@@ -110,7 +110,7 @@ public class ArgumentControlDraggable : ActiveControlDraggable
             case "If":
                 for (int i = 0; i < arguments.Count; i += 4)
                 {
-                    int boolProbOperatorStartPos = 0;
+                    int extraModuloArguments = 0;
                     var variableOrInt1 = arguments[i];
                     if (variableOrInt1.argumentType != Argument.ArgumentType.Variable && variableOrInt1.argumentType != Argument.ArgumentType.Integer)
                     {
@@ -164,7 +164,7 @@ public class ArgumentControlDraggable : ActiveControlDraggable
                             isError = true;
                             break;
                         }
-                        boolProbOperatorStartPos++;
+                        extraModuloArguments++;
                         if ((arguments.Count < i + 6))
                         {
                             break;
@@ -176,8 +176,8 @@ public class ArgumentControlDraggable : ActiveControlDraggable
                             isError = true;
                             break;
                         }
-                        boolProbOperatorStartPos++;
-                        i += boolProbOperatorStartPos;
+                        extraModuloArguments++;
+                        i += extraModuloArguments;
                     }
                 }
                 if (exception != null)

@@ -77,7 +77,7 @@ public class BezierCurve : MonoBehaviour
     /// </summary>
     public Vector3[] CreateBezierCurvePoints(Vector3[] controlPoints, int segmentCount)
     {
-        List<Vector3> restultList = new List<Vector3>();
+        List<Vector3> resultList = new List<Vector3>();
         // A local count, so the curveCount field that DrawCurve reads stays as Start set it.
         int curveCount = controlPoints.Length / 3;
         for (int j = 0; j < curveCount; j++)
@@ -87,11 +87,11 @@ public class BezierCurve : MonoBehaviour
                 float t = i / (float)segmentCount;
                 int nodeIndex = j * 3;
                 Vector3 pos = CalculateCubicBezierPoint(t, controlPoints[nodeIndex], controlPoints[nodeIndex + 1], controlPoints[nodeIndex + 2], controlPoints[nodeIndex + 3]);
-                restultList.Add(pos);
+                resultList.Add(pos);
             }
         }
 
-        return restultList.ToArray();
+        return resultList.ToArray();
     }
 
     /// <summary>

@@ -173,8 +173,8 @@ public class Controlboard : MonoBehaviour
 
     void InitializeTriggers()
     {
-        EventTrigger x1 = GameObject.Find("ActiveControlsScrollPanel").gameObject.AddComponent<EventTrigger>();
-        EventTrigger x3 = GameObject.Find("Sidebar").gameObject.AddComponent<EventTrigger>();
+        EventTrigger activeControlsTrigger = GameObject.Find("ActiveControlsScrollPanel").gameObject.AddComponent<EventTrigger>();
+        EventTrigger sidebarTrigger = GameObject.Find("Sidebar").gameObject.AddComponent<EventTrigger>();
 
         EventTrigger.Entry entry1 = new EventTrigger.Entry();
         entry1.eventID = EventTriggerType.PointerEnter;
@@ -192,11 +192,11 @@ public class Controlboard : MonoBehaviour
         entry4.eventID = EventTriggerType.PointerExit;
         entry4.callback.AddListener((data) => { mouseOverSidebar = false; });
 
-        x1.triggers.Add(entry1);
-        x1.triggers.Add(entry2);
+        activeControlsTrigger.triggers.Add(entry1);
+        activeControlsTrigger.triggers.Add(entry2);
 
-        x3.triggers.Add(entry3);
-        x3.triggers.Add(entry4);
+        sidebarTrigger.triggers.Add(entry3);
+        sidebarTrigger.triggers.Add(entry4);
     }
 
     void LoadJSONFiles()

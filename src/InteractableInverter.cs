@@ -43,11 +43,11 @@ public class InteractableInverter : Interactable
         objectOnPlatform.GetComponent<InteractablePickup>().StartChangeColor(
             () =>
             {
-                StartCoroutine(OnFinishedInvertion());
+                StartCoroutine(OnFinishedInversion());
             }, true);
     }
 
-    IEnumerator OnFinishedInvertion()
+    IEnumerator OnFinishedInversion()
     {
         transform.Find("FX").gameObject.SetActive(false);
         yield return worker.AnimatePickup();

@@ -12,7 +12,7 @@ public class InteractablePickup : Interactable
     public string color;
     string invertedColor;
     
-    Color iColor;
+    Color invertedColorValue;
 
     public float scale = 1;
     private float invertSpeed = .1f;
@@ -124,50 +124,50 @@ public class InteractablePickup : Interactable
     private void ChangeMaterials()
     {
         Color col = Color.green;
-        iColor = Color.magenta;
+        invertedColorValue = Color.magenta;
         invertedColor = "Magenta";
         if (color.Equals("Blue"))
         {
             col = Color.blue;
-            iColor = orangeColor;
+            invertedColorValue = orangeColor;
             invertedColor = "Orange";
         }
         else if (color.Equals("Orange"))
         {
             col = orangeColor;
-            iColor = Color.blue;
+            invertedColorValue = Color.blue;
             invertedColor = "Blue";
         }
         else if (color.Equals("Yellow"))
         {
             col = Color.yellow;
-            iColor = Color.blue;
+            invertedColorValue = Color.blue;
             invertedColor = "Blue";
         }
 
         else if (color.Equals("Magenta"))
         {
             col = Color.magenta;
-            iColor = Color.green;
+            invertedColorValue = Color.green;
             invertedColor = "Green";
         }
         else if (color.Equals("White"))
         {
             col = Color.white;
-            iColor = Color.black;
+            invertedColorValue = Color.black;
             invertedColor = "Black";
         }
         else if (color.Equals("Black"))
         {
             col = Color.black;
-            iColor = Color.white;
+            invertedColorValue = Color.white;
             invertedColor = "White";
 
         }
         else if (color.Equals("Red"))
         {
             col = Color.red;
-            iColor = Color.green;
+            invertedColorValue = Color.green;
             invertedColor = "Green";
 
         }
@@ -180,7 +180,7 @@ public class InteractablePickup : Interactable
         foreach (var m in invertMats)
         {
             m.color = col;
-            m.SetColor("_InvertedColor", iColor);
+            m.SetColor("_InvertedColor", invertedColorValue);
         }
 
         foreach (var m in initMaterials)
@@ -242,7 +242,7 @@ public class InteractablePickup : Interactable
         {
             foreach (var mat in m)
             {
-                mat.color = invert ? iColor : Color.white;
+                mat.color = invert ? invertedColorValue : Color.white;
             }
         }
 

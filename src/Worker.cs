@@ -193,27 +193,27 @@ public class Worker : MonoBehaviour, IDisposable
     {
         PickedUpObject = pickedUpObject;
     }
-    public void InstantiateAndPickupInteractable(GameObject pUpObject)
+    public void InstantiateAndPickupInteractable(GameObject pickupObject)
     {
-        GameObject iP = Instantiate(pUpObject);
-        PickedUpObject = iP.GetComponent<InteractablePickup>();
+        GameObject instance = Instantiate(pickupObject);
+        PickedUpObject = instance.GetComponent<InteractablePickup>();
         toBeDestroyed.Add(PickedUpObject);
     }
 
     private InteractablePickup InstantiateInteractable(GameObject interactablePickup, Vector3 startPos)
     {
-        GameObject iP = Instantiate(interactablePickup);
-        iP.transform.position = startPos;
-        InteractablePickup interactable = iP.GetComponent<InteractablePickup>();
+        GameObject instance = Instantiate(interactablePickup);
+        instance.transform.position = startPos;
+        InteractablePickup interactable = instance.GetComponent<InteractablePickup>();
         toBeDestroyed.Add(interactable);
         return interactable;
     }
 
     private InteractablePickup InstantiateAndReturnInteractablePickup(GameObject obj)
     {
-        var iP = Instantiate(obj);
-        iP.GetComponent<InteractablePickup>().worker = this;
-        return iP.GetComponent<InteractablePickup>();
+        var instance = Instantiate(obj);
+        instance.GetComponent<InteractablePickup>().worker = this;
+        return instance.GetComponent<InteractablePickup>();
     }
 
     /// <summary>
@@ -223,9 +223,9 @@ public class Worker : MonoBehaviour, IDisposable
     /// </summary>
     public void TransferAndPickupItem(GameObject pickedUpObject, Action onFinished, float scale = 1, Vector3 startPos = new Vector3(), bool destroyItemOnComplete = false)
     {
-        var iP = InstantiateAndReturnInteractablePickup(pickedUpObject);
-        toBeDestroyed.Add(iP);
-        StartCoroutine(BezierCurveTransfer(iP, pickedUpObject.transform.position, onFinished, destroyItemOnComplete));
+        var instance = InstantiateAndReturnInteractablePickup(pickedUpObject);
+        toBeDestroyed.Add(instance);
+        StartCoroutine(BezierCurveTransfer(instance, pickedUpObject.transform.position, onFinished, destroyItemOnComplete));
     }
 
     private void CloneInteractable(InteractablePickup newObject, float scale, InteractablePickup obj, Vector3 startPos = new Vector3())
@@ -408,12 +408,12 @@ public class Worker : MonoBehaviour, IDisposable
         gatherObject.GetComponent<InteractablePickup>().color = color;
         foreach (var worker in workers)
         {
-            GameObject pUpObject = worker.Key.PickedUpObject.gameObject;
+            GameObject senderObject = worker.Key.PickedUpObject.gameObject;
             // Each sender throws. Then this worker spawns a copy that flies to itself and is
             // destroyed on arrival, and the sender loses its item.
             StartCoroutine(worker.Key.ThrowIEnumerator(() =>
             {
-                TransferAndPickupItem(pUpObject, null, 1, Vector3.zero, true);
+                TransferAndPickupItem(senderObject, null, 1, Vector3.zero, true);
                 worker.Key.RemovePickedUpItem(false);
             }));
             // The sender's callback runs immediately, before its throw finishes.
@@ -466,25 +466,25 @@ public class Worker : MonoBehaviour, IDisposable
         // The held item must have at least two children. Components are added to them before the
         // parent is destroyed; Unity defers Destroy to the end of the frame, so the Instantiate
         // calls below still copy them.
-        var objectTwo = PickedUpObject.transform.GetChild(0).gameObject;
-        var objectOne = PickedUpObject.transform.GetChild(1).gameObject;
-        var interactableOne = objectTwo.AddComponent<InteractablePickup>();
-        var interactableTwo = objectOne.AddComponent<InteractablePickup>();
-        interactableOne.partIndex = 0;
-        interactableTwo.partIndex = 0;
-        interactableOne.Name = objectTwo.name;
-        interactableTwo.Name = objectOne.name;
-        interactableOne.color = PickedUpObject.splittedColors[0];
-        interactableTwo.color = PickedUpObject.splittedColors[1];
+        var droppedPart = PickedUpObject.transform.GetChild(0).gameObject;
+        var heldPart = PickedUpObject.transform.GetChild(1).gameObject;
+        var droppedPickup = droppedPart.AddComponent<InteractablePickup>();
+        var heldPickup = heldPart.AddComponent<InteractablePickup>();
+        droppedPickup.partIndex = 0;
+        heldPickup.partIndex = 0;
+        droppedPickup.Name = droppedPart.name;
+        heldPickup.Name = heldPart.name;
+        droppedPickup.color = PickedUpObject.splittedColors[0];
+        heldPickup.color = PickedUpObject.splittedColors[1];
 
         StartCoroutine(AnimatePickup());
         RemovePickedUpItem(false);
         // Child 0 is dropped 0.25 units in front of the model at height 0.07 and registered in
         // interactables so later action blocks can find it. Child 1 goes into the hand.
-        var instantiateToBePickedUp = InstantiateInteractable(objectTwo, new Vector3(model.position.x, 0.07f, model.position.z) + model.transform.forward * 0.25f);
-        InstantiateAndPickupInteractable(objectOne);
+        var droppedInstance = InstantiateInteractable(droppedPart, new Vector3(model.position.x, 0.07f, model.position.z) + model.transform.forward * 0.25f);
+        InstantiateAndPickupInteractable(heldPart);
 
-        interactables.Add(instantiateToBePickedUp);
+        interactables.Add(droppedInstance);
         onFinished?.Invoke();
     }
 
