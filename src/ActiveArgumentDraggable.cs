@@ -24,7 +24,6 @@ public class ActiveArgumentDraggable : ArgumentDraggable
     public override void OnDrag(PointerEventData data)
     {
         Vector3 pos = data.position - offset;
-        Vector3 currentPos = rectTransform.position;
         rectTransform.position = pos;
     }
 }

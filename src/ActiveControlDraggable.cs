@@ -121,7 +121,6 @@ public class ActiveControlDraggable : ControlDraggable
     public override void OnDrag(PointerEventData data)
     {
         Vector3 pos = data.position - offset;
-        var currentPos = rectTransform.position;
         rectTransform.position = pos;
     }
     protected override void Update()

@@ -74,8 +74,7 @@ public class ArgumentControlDraggable : ActiveControlDraggable
     {
         if (tempArgumentHovered)
         {
-            var parameter = Controlboard._instance.InstantiateArgument(argumentDraggable.argument, true, wrapper, tempArgument.transform.GetSiblingIndex(), false)
-            .GetComponent<ArgumentDraggable>();
+            Controlboard._instance.InstantiateArgument(argumentDraggable.argument, true, wrapper, tempArgument.transform.GetSiblingIndex(), false);
             Controlboard._instance.nextTutorialIteration?.Invoke(LevelTutorial.UserAction.SelectedParameter);
             GameHandler._instance.PlaySound?.Invoke(FXAudioBehaviour.Sounds.PlacedControl);
         }

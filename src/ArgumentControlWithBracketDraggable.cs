@@ -22,17 +22,17 @@ public class ArgumentControlWithBracketDraggable : ArgumentControlDraggable
         bezierPointUnder = transform.Find("BezierPointUnder");
         bezierPointOver = transform.Find("BezierPointOver");
         bracket = Controlboard._instance.InstantiateBracket(this, control);
-        bracketBezierPointOver = bracket.gameObject.transform.GetChild(0).transform.Find("BezierPointOver");
-        bracketBezierPointUnder = bracket.gameObject.transform.GetChild(0).transform.Find("BezierPointUnder");
+        bracketBezierPointOver = bracket.transform.GetChild(0).Find("BezierPointOver");
+        bracketBezierPointUnder = bracket.transform.GetChild(0).Find("BezierPointUnder");
 
-        GameObject bezier = (Instantiate(Resources.Load("BezierCurve")) as GameObject);
+        GameObject bezier = Instantiate(Resources.Load("BezierCurve")) as GameObject;
         bezierCurve = bezier.GetComponent<BezierCurve>();
         bezierCurve.transform.SetParent(wrapper.parent.parent);
         bezierCurve.controlPoints[0] = bezierStartPoint;
         bezierCurve.controlPoints[1] = bezierPointUnder;
         bezierCurve.controlPoints[2] = bracketBezierPointOver;
-        bezierCurve.controlPoints[3] = bracket.transform.GetChild(0).transform.Find("BezierStartPoint");
-        control.bracket = new Bracket(bracket, gameObject.transform.parent.gameObject);
+        bezierCurve.controlPoints[3] = bracket.transform.GetChild(0).Find("BezierStartPoint");
+        control.bracket = new Bracket(bracket, transform.parent.gameObject);
         CheckForException();
         StartCoroutine(EndDrag());
     }

@@ -47,7 +47,7 @@ public class Camera_Behaviour : MonoBehaviour
             yield return 0;
             i++;
         }
-        circaTimeDeltaTime = deltaTimes / (float)i;
+        circaTimeDeltaTime = deltaTimes / i;
         circaTimeDeltaTime *= 0.25f;
     }
 

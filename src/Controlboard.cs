@@ -173,8 +173,8 @@ public class Controlboard : MonoBehaviour
 
     void InitializeTriggers()
     {
-        EventTrigger activeControlsTrigger = GameObject.Find("ActiveControlsScrollPanel").gameObject.AddComponent<EventTrigger>();
-        EventTrigger sidebarTrigger = GameObject.Find("Sidebar").gameObject.AddComponent<EventTrigger>();
+        EventTrigger activeControlsTrigger = GameObject.Find("ActiveControlsScrollPanel").AddComponent<EventTrigger>();
+        EventTrigger sidebarTrigger = GameObject.Find("Sidebar").AddComponent<EventTrigger>();
 
         EventTrigger.Entry entry1 = new EventTrigger.Entry();
         entry1.eventID = EventTriggerType.PointerEnter;

@@ -121,12 +121,12 @@ public abstract class Draggable : MonoBehaviour, IBeginDragHandler, IEndDragHand
         }
 
         descriptionPrefab = Instantiate(Resources.Load("Controls/ControlDescription")) as GameObject;
-        descriptionPrefab.transform.GetChild(0).transform.Find("Description").GetComponent<TextMeshProUGUI>().text = description;
+        descriptionPrefab.transform.GetChild(0).Find("Description").GetComponent<TextMeshProUGUI>().text = description;
 
         if (parameter != string.Empty)
-            descriptionPrefab.transform.GetChild(0).transform.Find("Parameter").GetComponent<TextMeshProUGUI>().text = "Parameter: " + parameter;
+            descriptionPrefab.transform.GetChild(0).Find("Parameter").GetComponent<TextMeshProUGUI>().text = "Parameter: " + parameter;
         else
-            descriptionPrefab.transform.GetChild(0).transform.Find("Parameter").gameObject.SetActive(false);
+            descriptionPrefab.transform.GetChild(0).Find("Parameter").gameObject.SetActive(false);
 
 
     }

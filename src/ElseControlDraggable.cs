@@ -38,11 +38,6 @@ public class ElseControlDraggable : ArgumentControlWithBracketDraggable
 
         if (exception != null)
             ExceptionHandler._instance.RemoveException(ref exception);
-
-
-        var bracketControl = wrapper.parent.GetChild(wrapper.transform.GetSiblingIndex() - 1).GetComponentInChildren<BracketControlDraggable>();
-        var bracketControlParent = bracketControl.parent;
-
     }
 
     private void CreateException(string description)

@@ -45,7 +45,7 @@ public class ExceptionHandler : MonoBehaviour
 
         foreach (var exception in exceptions)
         {
-            AddTextToConsole($"{exception.type.ToString()}: {exception.description}");
+            AddTextToConsole($"{exception.type}: {exception.description}");
         }
     }
 
@@ -100,7 +100,7 @@ public class ExceptionHandler : MonoBehaviour
 
     public void ClearConsole()
     {
-        foreach (TMPro.TextMeshProUGUI message in consoleContent.GetComponentsInChildren<TMPro.TextMeshProUGUI>())
+        foreach (TextMeshProUGUI message in consoleContent.GetComponentsInChildren<TextMeshProUGUI>())
         {
             Destroy(message.gameObject);
         }

@@ -299,7 +299,7 @@ public class GameHandler : MonoBehaviour
         {
             Destroy(mpiCode);
         }); });
-        Utility.FindText(mpiCode, "CodeText").GetComponent<TextMeshProUGUI>().text = ConvertToCode.StartConvert(CurrentControls).ToString();
+        Utility.FindText(mpiCode, "CodeText").text = ConvertToCode.StartConvert(CurrentControls);
 
     }
 

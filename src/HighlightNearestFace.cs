@@ -88,7 +88,7 @@ public class HighlightNearestFace : MonoBehaviour
             com.z += verts[indices[i]].z;
         }
 
-        float div = (float)indices.Length;
+        float div = indices.Length;
         com.x /= div;
         com.y /= div;
         com.z /= div;

@@ -25,7 +25,7 @@ public class InActiveArgumentDraggable : ArgumentDraggable
 
         selectedObjectPrefab = Controlboard._instance.InstantiateArgument(argument, false, transform.root).GetComponent<RectTransform>();
 
-        Controlboard._instance.ArgumentStartDrag?.Invoke(selectedObjectPrefab.GetComponent<RectTransform>());
+        Controlboard._instance.ArgumentStartDrag?.Invoke(selectedObjectPrefab);
 
         selectedObjectPrefab.GetComponent<Image>().raycastTarget = false;
     }

@@ -42,7 +42,7 @@ public abstract class Interactable : MonoBehaviour, IInteractable
             return;
         }
         nameText.transform.position = transform.position + Vector3.up;
-        nameText.transform.LookAt(new Vector3(Camera.main.transform.position.x, Camera.main.transform.position.y, Camera.main.transform.position.z));
+        nameText.transform.LookAt(Camera.main.transform.position);
         nameText.transform.rotation = Quaternion.LookRotation(nameText.transform.position - Camera.main.transform.position);
     }
 

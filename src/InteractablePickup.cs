@@ -35,7 +35,7 @@ public class InteractablePickup : Interactable
     protected override void Awake()
     {
         base.Awake();
-        stoppingDistance = .61f * 1f;
+        stoppingDistance = .61f;
         if (splittedColors.Length > 0 && (color == null || color == ""))
         {
             StartCoroutine(HaveSplittedColors());
@@ -289,10 +289,10 @@ public class InteractablePickup : Interactable
 
         foreach (GameObject mr in meshRendererHolders)
         {
-            Component prop = mr.GetComponent<MeshRenderer>();
-            prop.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
-            prop.GetComponent<MeshRenderer>().receiveShadows = false;
-            prop.GetComponent<MeshRenderer>().materials = dissolveMats;
+            MeshRenderer meshRenderer = mr.GetComponent<MeshRenderer>();
+            meshRenderer.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
+            meshRenderer.receiveShadows = false;
+            meshRenderer.materials = dissolveMats;
         }
 
         StartCoroutine(Dissolve(state, onFinished));

@@ -21,20 +21,20 @@ public class Level1Tutorial : LevelTutorial
             Utility.WaitSeconds(1f, () =>
             {
                 if (activeTutorial != null)
-                    activeTutorial.transform.SetParent(Controlboard._instance.transform.transform.Find("Panels"));
+                    activeTutorial.transform.SetParent(Controlboard._instance.transform.Find("Panels"));
             });
         }
 
         if (tutorialIteration == 1 && action.Equals(UserAction.PlacedActionControl))
         {
             base.NextTutorialIteration(action);
-            activeTutorial.transform.SetParent(Controlboard._instance.transform.transform.Find("Panels"));
+            activeTutorial.transform.SetParent(Controlboard._instance.transform.Find("Panels"));
         }
 
         else if (tutorialIteration == 2 && action.Equals(UserAction.SelectedParameter))
         {
             base.NextTutorialIteration(action);
-            activeTutorial.transform.SetParent(Controlboard._instance.transform.transform.Find("Panels"));
+            activeTutorial.transform.SetParent(Controlboard._instance.transform.Find("Panels"));
         }
 
         // Check if user pressed play

@@ -146,9 +146,9 @@ public class MPIInterpreter : Interpreter
 
 		if (handler == null)
 		{
-			MPIInterpreter.sendAndReceiveHandler.Add(new SendAndReceiveHandler());
+			sendAndReceiveHandler.Add(new SendAndReceiveHandler());
 
-			handler = MPIInterpreter.sendAndReceiveHandler.Last();
+			handler = sendAndReceiveHandler.Last();
 			handler.receiver = receiver;
 			handler.sender = caller.rank;
 		}
@@ -177,9 +177,9 @@ public class MPIInterpreter : Interpreter
 
 		if (handler == null)
 		{
-			MPIInterpreter.sendAndReceiveHandler.Add(new SendAndReceiveHandler());
+			sendAndReceiveHandler.Add(new SendAndReceiveHandler());
 
-			handler = MPIInterpreter.sendAndReceiveHandler.Last();
+			handler = sendAndReceiveHandler.Last();
 			handler.receiver = caller.rank;
 			handler.sender = sender;
 		}

@@ -22,8 +22,6 @@ public class MainMenu : MonoBehaviour
 
         settingsButton.SetButtonActions(OnPointerClicked, OnPointerEnter, OnPointerExit);
         startButton.SetButtonActions(OnPointerClicked, null, null);
-
-        startButton.SetButtonActions(OnPointerClicked, null, null);
         exitButton.SetButtonActions(OnPointerClicked, null, null);
 
         Utility.WaitFrames(1, () =>
@@ -53,7 +51,7 @@ public class MainMenu : MonoBehaviour
         }
 
         if (PlayerPrefs.HasKey("FullScreen"))
-            SettingsBehaviour.SetFullScreen(PlayerPrefs.GetInt("FullScreen") == 1 ? true : false);
+            SettingsBehaviour.SetFullScreen(PlayerPrefs.GetInt("FullScreen") == 1);
     }
 
     void OnPointerEnter(Transform transform)
@@ -155,7 +153,7 @@ public class MainMenu : MonoBehaviour
 
             if (i != 1)
             {
-                button.transform.Find("Panel").GetComponent<ClickableUI>().Interactable = (PlayerPrefs.HasKey("Level " + (i - 1).ToString()) ? true : false);
+                button.transform.Find("Panel").GetComponent<ClickableUI>().Interactable = PlayerPrefs.HasKey("Level " + (i - 1).ToString());
             } 
 
         }

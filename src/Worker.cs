@@ -64,7 +64,7 @@ public class Worker : MonoBehaviour, IDisposable
 
             // Reparenting with a zero local offset makes the item follow the hand through every
             // animation.
-            pickedUpObject.gameObject.transform.SetParent(pickupPos, true);
+            pickedUpObject.transform.SetParent(pickupPos, true);
             pickedUpObject.transform.localPosition = Vector3.zero;
         }
     }
@@ -98,9 +98,9 @@ public class Worker : MonoBehaviour, IDisposable
         // Needs a child named "Model" with a "PickupPos" child; otherwise the lines that follow
         // throw.
         model = transform.Find("Model");
-        pickupPos = model.transform.Find("PickupPos");
-        initialStartPos = model.transform.position;
-        initialRotation = model.transform.rotation;
+        pickupPos = model.Find("PickupPos");
+        initialStartPos = model.position;
+        initialRotation = model.rotation;
         GetInteractableObjects();
         SetAndSpawnIdText();
         animator = model.GetComponent<Animator>();
@@ -127,10 +127,10 @@ public class Worker : MonoBehaviour, IDisposable
     private void SetIdTextPosRot()
     {
         idText.transform.position = model.position + Vector3.up * 1.25f;
-        idText.transform.LookAt(new Vector3(Camera.main.transform.position.x, Camera.main.transform.position.y, Camera.main.transform.position.z));
+        idText.transform.LookAt(Camera.main.transform.position);
         // The final rotation comes from this line: the text looks along the direction from the
         // camera to itself, so it reads correctly from the camera's view.
-        idText.transform.rotation = Quaternion.LookRotation(idText.transform.position - Camera.main.transform.position); ;
+        idText.transform.rotation = Quaternion.LookRotation(idText.transform.position - Camera.main.transform.position);
     }
 
     private void Update()
@@ -151,15 +151,15 @@ public class Worker : MonoBehaviour, IDisposable
     /// </summary>
     public IEnumerator Move(Vector3 destination, Action onFinished, float stoppingDistance = 0)
     {
-        destination = new Vector3(destination.x, model.transform.position.y, destination.z);
-        moveTween = model.transform
+        destination = new Vector3(destination.x, model.position.y, destination.z);
+        moveTween = model
              .DOMove(destination, 1f)
              .SetSpeedBased()
              .SetUpdate(false);
-        rotTween = model.transform.DOLookAt(destination, 0.25f, AxisConstraint.Y)
+        rotTween = model.DOLookAt(destination, 0.25f, AxisConstraint.Y)
              .SetUpdate(false);
         Animate("Walking");
-        while (Vector3.Distance(destination, model.transform.position) > stoppingDistance)
+        while (Vector3.Distance(destination, model.position) > stoppingDistance)
         {
             if (isStopped) yield break;
             yield return 0;
@@ -233,7 +233,7 @@ public class Worker : MonoBehaviour, IDisposable
         // A zero startPos means "use the source object's position".
         newObject.transform.position = startPos == Vector3.zero ? obj.transform.position : startPos;
         newObject.name = obj.name;
-        newObject.Name = obj.GetComponent<InteractablePickup>().Name;
+        newObject.Name = obj.Name;
         newObject.scale = scale;
         newObject.color = obj.color;
         newObject.transform.localScale = obj.transform.localScale;
@@ -249,9 +249,9 @@ public class Worker : MonoBehaviour, IDisposable
         Vector3[] bezierPoints = new Vector3[4]
         {
             startPos,
-            Vector3.Lerp(startPos, pickupPos.transform.position, 0.25f) + Vector3.up * 5f,
-            Vector3.Lerp(pickupPos.transform.position, startPos, 0.25f) + Vector3.up * 5f,
-            pickupPos.transform.position
+            Vector3.Lerp(startPos, pickupPos.position, 0.25f) + Vector3.up * 5f,
+            Vector3.Lerp(pickupPos.position, startPos, 0.25f) + Vector3.up * 5f,
+            pickupPos.position
         };
 
         Vector3[] newBezierPoints = new BezierCurve().CreateBezierCurvePoints(bezierPoints, 3);
@@ -277,7 +277,7 @@ public class Worker : MonoBehaviour, IDisposable
             velocity = Mathf.Lerp(3f, 1f, sendTimeT);
             // The hand's position is read every frame, so the item tracks a receiver that moves
             // during the flight.
-            transferObject.transform.position = Vector3.Lerp(highestPoint, pickupPos.transform.position, sendTimeT);
+            transferObject.transform.position = Vector3.Lerp(highestPoint, pickupPos.position, sendTimeT);
             yield return null;
         }
 
@@ -383,7 +383,7 @@ public class Worker : MonoBehaviour, IDisposable
                {
                    // For chunked items, each receiver's piece takes the color set at index rank %
                    // 2.
-                   scatterObject.GetComponent<InteractablePickup>().splittedColors = interactableWithChunks.SplittedColors[worker.Key.rank % 2];
+                   scatterObject.splittedColors = interactableWithChunks.SplittedColors[worker.Key.rank % 2];
                }
 
                if (worker.Key != null)
@@ -391,7 +391,7 @@ public class Worker : MonoBehaviour, IDisposable
            }
            if (PickedUpObject is InteractablePickupWithChunks interactablePickupWithChunks)
            {
-               scatterObject.GetComponent<InteractablePickup>().splittedColors = interactablePickupWithChunks.SplittedColors[rank % 2];
+               scatterObject.splittedColors = interactablePickupWithChunks.SplittedColors[rank % 2];
            }
            // After scattering, the sender swaps its whole item for its own scaled piece, colored
            // by its own rank parity.
@@ -481,7 +481,7 @@ public class Worker : MonoBehaviour, IDisposable
         RemovePickedUpItem(false);
         // Child 0 is dropped 0.25 units in front of the model at height 0.07 and registered in
         // interactables so later action blocks can find it. Child 1 goes into the hand.
-        var droppedInstance = InstantiateInteractable(droppedPart, new Vector3(model.position.x, 0.07f, model.position.z) + model.transform.forward * 0.25f);
+        var droppedInstance = InstantiateInteractable(droppedPart, new Vector3(model.position.x, 0.07f, model.position.z) + model.forward * 0.25f);
         InstantiateAndPickupInteractable(heldPart);
 
         interactables.Add(droppedInstance);
@@ -522,8 +522,8 @@ public class Worker : MonoBehaviour, IDisposable
         runTimeError = false;
         moveTween.Kill();
         rotTween.Kill();
-        model.transform.position = initialStartPos;
-        model.transform.rotation = initialRotation;
+        model.position = initialStartPos;
+        model.rotation = initialRotation;
         mpiFinalized = false;
         mpiInitialized = false;
         rankInitialized = false;
