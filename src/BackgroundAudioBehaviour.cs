@@ -57,7 +57,7 @@ public class BackgroundAudioBehaviour : MonoBehaviour
         
         // Non-zero indices wrap into 1..3: index 1 becomes 2, index 2 becomes 3, and index 3
         // becomes 1.
-        if(index != 0)
+        if(index != mainMenuBackgroundMusicIndex)
         {
             index = index % 3 + 1;
         }

@@ -294,7 +294,7 @@ public class GameHandler : MonoBehaviour
     {
         GameObject mpiCode = Instantiate(Resources.Load("MPICode")) as GameObject;
         mpiCode.transform.GetChild(0).localScale = Vector3.zero;
-        mpiCode.transform.GetChild(0).DOScale(new Vector3(1f, 1f, 1f), .25f);
+        mpiCode.transform.GetChild(0).DOScale(Vector3.one, .25f);
         Utility.FindClickable(mpiCode, "CloseButton").SetButtonActions((t)=> { mpiCode.transform.GetChild(0).DOScale(Vector3.zero, .25f).OnComplete(() =>
         {
             Destroy(mpiCode);

@@ -37,7 +37,7 @@ public class InteractableInverter : Interactable
         objectOnPlatform = Instantiate(worker.PickedUpObject.gameObject);
 
         objectOnPlatform.transform.SetParent(transform.Find("ObjectPos"), true);
-        objectOnPlatform.transform.localPosition = new Vector3(0, 0, 0);        
+        objectOnPlatform.transform.localPosition = Vector3.zero;        
         worker.RemovePickedUpItem();
 
         objectOnPlatform.GetComponent<InteractablePickup>().StartChangeColor(

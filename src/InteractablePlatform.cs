@@ -107,7 +107,7 @@ public class InteractablePlatform : Interactable
         worker.PickedUpObject = null;
         //Place it on the platform
         objectOnPlatform.transform.SetParent(transform.Find("ObjectPos"), true);
-        objectOnPlatform.transform.localPosition = new Vector3(0, 0, 0);
+        objectOnPlatform.transform.localPosition = Vector3.zero;
 
         onFinished?.Invoke();
     }

@@ -87,7 +87,7 @@ public class InteractableTransformer : Interactable
         objectOnPlatform.GetComponent<InteractablePickup>().scale = worker.PickedUpObject.scale;
         objectOnPlatform.GetComponent<InteractablePickup>().Name = worker.PickedUpObject.Name;
         objectOnPlatform.transform.SetParent(transform.Find("ObjectPos"), true);
-        objectOnPlatform.transform.localPosition = new Vector3(0, 0, 0);
+        objectOnPlatform.transform.localPosition = Vector3.zero;
 
         worker.RemovePickedUpItem(false, null);
 

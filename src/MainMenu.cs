@@ -62,8 +62,8 @@ public class MainMenu : MonoBehaviour
 
     void OnPointerExit(Transform transform)
     {
-        transform.DORotate(new Vector3(0, 0, 0), 0.25f);
-        transform.DOScale(new Vector3(1f, 1f, 1f), 0.25f);
+        transform.DORotate(Vector3.zero, 0.25f);
+        transform.DOScale(Vector3.one, 0.25f);
     }
 
     void OnPointerClicked(Transform transform)
@@ -96,10 +96,10 @@ public class MainMenu : MonoBehaviour
 
                 transform.DOScale(new Vector3(0.75f, 0.75f, 0.75f), .1f).OnComplete(() =>
                 {
-                    transform.DOScale(new Vector3(1, 1, 1), 0.1f);
+                    transform.DOScale(Vector3.one, 0.1f);
                 });
 
-                transform.DORotate(new Vector3(0, 0, 0), .1f);
+                transform.DORotate(Vector3.zero, .1f);
 
                 Instantiate(Resources.Load("SettingsScreen"));
                 break;

@@ -37,13 +37,13 @@ public class SettingsBehaviour : MonoBehaviour
         SetTriggers();
         SetInitialValues();
 
-        transform.Find("Panel").localScale = new Vector3(0f, 0f, 0f);
+        transform.Find("Panel").localScale = Vector3.zero;
         transform.Find("Panel").DOScale(new Vector3(1.8f, 1.8f, 1.8f), 0.25f).SetEase(Ease.InCirc);
     }
 
     private void DestroyThis(Transform t)
     {
-        transform.Find("Panel").DOScale(new Vector3(0f, 0f, 0f), 0.25f).SetEase(Ease.OutCirc).OnComplete(() => Destroy(gameObject));
+        transform.Find("Panel").DOScale(Vector3.zero, 0.25f).SetEase(Ease.OutCirc).OnComplete(() => Destroy(gameObject));
     }
 
     #region Triggers & Values
