@@ -25,7 +25,7 @@ public class ActiveControlDraggable : ControlDraggable
         Controlboard._instance.removedControl += CheckIfInsideBracketNextFrame;
 
         trashCan = transform.Find("TrashCan").GetComponent<CanvasGroup>();
-        trashCan.transform.GetComponent<Image>().color = GetComponent<Image>().color;
+        trashCan.GetComponent<Image>().color = GetComponent<Image>().color;
 
         if (control != null && Enum.TryParse("Placed" + control.Name + "Control", out LevelTutorial.UserAction action))
         {

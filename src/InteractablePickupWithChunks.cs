@@ -45,13 +45,13 @@ public class InteractablePickupWithChunks : InteractablePickup
             //When color is not null or string.Empty, it is an original open datafield.
             if (color != null && color != string.Empty)
             {
-                SetColorChild(child.transform.GetChild(0).gameObject, color);
-                SetColorChild(child.transform.GetChild(1).gameObject, color);
+                SetColorChild(child.GetChild(0).gameObject, color);
+                SetColorChild(child.GetChild(1).gameObject, color);
             }
             else
             {
-                SetColorChild(child.transform.GetChild(0).gameObject, SplittedColors[i % 2][0]);
-                SetColorChild(child.transform.GetChild(1).gameObject, SplittedColors[i % 2][1]);
+                SetColorChild(child.GetChild(0).gameObject, SplittedColors[i % 2][0]);
+                SetColorChild(child.GetChild(1).gameObject, SplittedColors[i % 2][1]);
             }
         }
     }
